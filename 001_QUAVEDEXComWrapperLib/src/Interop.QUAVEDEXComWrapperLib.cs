@@ -107,6 +107,15 @@ namespace QUAVEDEXComWrapperLib {
         SBCSDK_CONTACT_UP = 3,
         
         SBCSDK_CONTACT_HOVER = 4,
+        
+        DOWN = SBCSDK_CONTACT_DOWN,
+        
+        MOVE = SBCSDK_CONTACT_MOVE,
+        
+        /// <summary>
+        /// A lifted contact: handlers do not pass it on and record it as up.
+        /// </summary>
+        IGNORED = SBCSDK_CONTACT_UP,
     }
     
     /// <summary>
@@ -137,5 +146,28 @@ namespace QUAVEDEXComWrapperLib {
         SBCSDK_PTT_RED_PEN = 4,
         
         SBCSDK_PTT_GREEN_PEN = 5,
+    }
+    
+    /// <summary>
+    /// The board's SDK object. Contacts are read by index after OnMultiPointContact reports how
+    /// many the last processed frame holds.
+    /// </summary>
+    public interface ISBSDKBaseClass2_2 {
+        
+        int QUAVEDEXGetConnectedBoardCount();
+        
+        /// <summary>
+        /// Reads the board's pending data; raises OnMultiPointContact with the frame's contact count.
+        /// </summary>
+        void QUAVEDEXProcessData();
+        
+        void QUAVEDEXGetContactData(int iIndex, out int iTrackingID, out _SBCSDK_CONTACT_STATE state, out int iTick, out int iType, out float x, out float y, out float dx, out float dy, out float w, out float h, out float orientation, out float intensity, out float pw, out float ph);
+    }
+    
+    public delegate void _ISBSDKBaseClass2_2Events_OnMultiPointContactEventHandler(int iCount);
+    
+    public interface _ISBSDKBaseClass2_2Events_Event {
+        
+        event _ISBSDKBaseClass2_2Events_OnMultiPointContactEventHandler OnMultiPointContact;
     }
 }

@@ -333,7 +333,8 @@ namespace Sdgt
 
                 Rectangle[] areas = new Rectangle[2];
 
-                if (null != m_Cursor)
+                // Mono reports an empty size for the standard cursors; they take the fallback size.
+                if (null != m_Cursor && !m_Cursor.Size.IsEmpty)
                 {
                     areas[0].Location = new Point(0, 0);
                     areas[0].Size = new Size(m_Cursor.Size.Width, m_Cursor.Size.Height);
@@ -341,7 +342,7 @@ namespace Sdgt
                 else
                 {
                     areas[0].Location = new Point(0, 0);
-                    // 32x32 is the fallback size used when no cursor image is set.
+                    // 32x32 is the fallback size used when no cursor image or size is known.
                     areas[0].Size = new Size(32, 32);
                 }
 
@@ -465,7 +466,10 @@ namespace Sdgt
                 // m_DegreeRotation is already stored negated, so this rotates by the angle the
                 // caller asked for.
                 e.Graphics.RotateTransform(-1 * m_DegreeRotation);
-                if (m_sCursor == null)
+                // Under Mono a cursor handle is no icon, and Icon.FromHandle aborts in libgdiplus.
+                if (m_sCursor == null && Type.GetType("Mono.Runtime") != null)
+                    m_Cursor.Draw(e.Graphics, new Rectangle(new Point(0, 0), m_Cursor.Size));
+                else if (m_sCursor == null)
                 {
                     Icon icon = Icon.FromHandle(m_Cursor.Handle);
                     Bitmap bmp = icon.ToBitmap();

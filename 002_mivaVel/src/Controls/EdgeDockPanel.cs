@@ -4,14 +4,6 @@ using System.Windows.Media;
 
 namespace mivaVel.Controls
 {
-    public enum EdgeDock
-    {
-        LeftEdge,
-        BottomEdge,
-        RightEdge,
-        TopEdge
-    }
-
     /// <summary>
     /// Places each child centred on the edge named by its EdgeDock attached property, turned so the
     /// child's bottom faces that edge.

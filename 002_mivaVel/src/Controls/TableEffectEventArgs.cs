@@ -1,5 +1,4 @@
 using mivaVel.Input;
-using mivaVel.TableInterop;
 using mivaVel.Table;
 
 namespace mivaVel.Controls

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using System.Windows.Effects;
 using mivaVel.Extensions;
 using mivaVel.Input;
 

@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Markup;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
@@ -21,6 +22,7 @@ namespace mivaVel.Controls
     /// <summary>
     /// Lays a touch-catching canvas over a RichTextBox and turns vertical drags into scrolling.
     /// </summary>
+    [ContentProperty("RichTextBox")]
     public class TouchRichTextBoxWrapper : Grid
     {
         Canvas m_Canvas;

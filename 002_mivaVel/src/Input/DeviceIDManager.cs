@@ -114,6 +114,7 @@ namespace mivaVel.Input
                 }
                 else
                 {
+                    m_IDList.Remove(id);
                     throw new InvalidOperationException("Mapper already contains ID");
                 }
             }

@@ -17,11 +17,9 @@ using QUAVEDEXComWrapperLib;
 using mivaVel.Legacy.Controller;
 using mivaVel.Legacy.Events;
 using mivaVel.Legacy.Model;
-using mivaVel.Legacy.View;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
-using PrireZo;
 using System.Windows.Media.Animation;
 using System.Timers;
 using Sdgt;
@@ -299,7 +297,7 @@ namespace mivaVel.Legacy
                     InitializeSdg();
 
                     // With 2 mice, mouse 0 turns 180 degrees. With 3, mice 0 and 1 get 120 and
-                    // 240. With 4, the first three get 90, 180 and 240. The last mouse keeps its
+                    // 240. With 4, the first three get 90, 180 and 270. The last mouse keeps its
                     // rotation, and any other count changes nothing.
                     if (2 == m_SdgManager.Mice.Count)
                     {
@@ -314,7 +312,7 @@ namespace mivaVel.Legacy
                     {
                         m_SdgManager.Mice[0].DegreeRotation = 90;
                         m_SdgManager.Mice[1].DegreeRotation = 180;
-                        m_SdgManager.Mice[2].DegreeRotation = 240;
+                        m_SdgManager.Mice[2].DegreeRotation = 270;
                     }
                 }
 
@@ -374,6 +372,7 @@ namespace mivaVel.Legacy
 
 
                 }
+                SdgLocations[m_SdgManager.Mice.Count] = new Point(-1, -1);
             }
         }
         private void DisposeSdg()

@@ -1,17 +1,11 @@
-using SMART.Graphics.Input;
 
-using mivaVel.Serialization;
 using System.Windows;
 
 using System.Runtime.Serialization.Formatters.Binary;
 
 using System.Windows.Controls;
-using Point = SMART.Graphics.Input.Point;
 using System.Windows.Threading;
 
-using mivaVel.Shapes;
-using mivaVel.Drawing;
-using mivaVel.Transform;
 
 namespace mivaVel.Legacy {
     /// <summary>

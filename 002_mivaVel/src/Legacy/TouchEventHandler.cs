@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Threading;
 
 using System.Timers;
-using SMART.Graphics;
 
 namespace mivaVel.Legacy
 {

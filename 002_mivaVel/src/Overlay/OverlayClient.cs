@@ -14,7 +14,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
-using mivaVel.Logger;
 using mivaVel.Content;
 using System.Windows.Media.Effects;
 using mivaVel.Input;

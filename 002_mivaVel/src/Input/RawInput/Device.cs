@@ -102,7 +102,7 @@ namespace mivaVel.Input.RawInput
             int sizeData = deviceInfo.cbSize;
 
             GetRawInputDeviceInfo(
-                baseInfo.hDevice, RawInputCommand.DEVICEINFO,
+                baseInfo.hDevice, (int)RawInputDeviceInfoCommand.eDeviceInfo,
                 ref deviceInfo, ref sizeData);
 
             return deviceInfo;
@@ -139,7 +139,7 @@ namespace mivaVel.Input.RawInput
           
             /// WM_INPUT message: The lParam is a handle to the raw input structure.
             rawInput.header.dwSize = Marshal.SizeOf(rawInput.header);
-            int result = GetRawInputData(intPtr, RawInputCommand.DATA, ref rawInput, ref size, Marshal.SizeOf(rawInput.header));
+            int result = GetRawInputData(intPtr, (int)RawInputCommand.Input, ref rawInput, ref size, Marshal.SizeOf(rawInput.header));
             if (result != 0)
             {
                 int lastWin32Err = Marshal.GetLastWin32Error();

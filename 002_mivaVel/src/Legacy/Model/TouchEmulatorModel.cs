@@ -203,11 +203,12 @@ namespace mivaVel.Legacy.Model
 
                         FileChecks(); // Check if we have the right file
                         var lastWriteTime = File.GetLastWriteTime(m_FileCollection[m_SelectIndex]); // Get the last write time
-                        long week = 7 * 24 * 3600 * 1000; // Age threshold in ticks
+                        long week = TimeSpan.FromDays(7).Ticks; // Age threshold in ticks
 
                         // Skip files written within the threshold
                         if (lastWriteTime.Ticks > (DateTime.Now.Ticks - week))
                         {
+                            m_CurrentState = TouchEmulatorState.Idle;
                             continue;
                         }
 
@@ -886,7 +887,9 @@ namespace mivaVel.Legacy.Model
                                 // Add the contact records to list
                                 m_TimedContactRecords.Add(currentTick, timedContactList);
                             }
-                            timedContactList.Clear(); // Clear out the contact record collection
+                            timedContactList = new List<ContactRecord>(); // The list just added is now held by the dictionary
+                            idCollection.Add(cr.ID); // The repeated record opens the new frame
+                            timedContactList.Add(cr);
                         }
                         else
                         {
