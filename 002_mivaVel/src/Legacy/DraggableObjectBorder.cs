@@ -5,8 +5,9 @@ using System.Windows.Media;
 namespace mivaVel.Legacy
 {
     /// <summary>
-    /// A Border that one multipoint pointer drags around its parent. TouchDown and TouchUp report
-    /// the pointer in the border's own coordinates (AudioHandler listens to them).
+    /// A Border that one multipoint pointer drags around its parent. TouchDown reports the pointer
+    /// in the parent's coordinates, TouchUp in the border's own (AudioHandler maps it into the
+    /// parent's before comparing the two).
     /// </summary>
     public class DraggableObjectBorder : Border, MultiTouchClient
     {
@@ -29,7 +30,7 @@ namespace mivaVel.Legacy
                 m_pointerid = ID;
                 m_ptGrab = pt;
                 if (null != TouchDown)
-                    TouchDown(this, ID, pt, true);
+                    TouchDown(this, ID, ((UIElement)Parent).PointFromScreen(PointToScreen(pt)), true);
             }
             return PointerType.PT_DEFAULT;
         }

@@ -45,8 +45,6 @@ namespace mivaVel.Legacy
                 canvas.Children.Insert(0, m_BackgroundImage);
                 canvas.Children.Add(m_VisualInstruction);
             }
-
-            m_tableEffectControl.AllTableEffectsCompleted += new mivaVel.Controls.TableEffectEventHandler(m_tableEffectControl_AllTableEffectsCompleted);
         }
     }
 }

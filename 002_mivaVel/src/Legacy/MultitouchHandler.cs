@@ -623,7 +623,7 @@ namespace mivaVel.Legacy
         public void PlayVisualEffect()
         {
             this.StopSounds();
-            Table.TableManager.PlayCompliment();
+            Table.TableManager.PlayCompliment(delegate() { if (null != VisualEffectCompleted) VisualEffectCompleted(this, new RoutedEventArgs()); });
         }
 
         public void PlayClickSound()

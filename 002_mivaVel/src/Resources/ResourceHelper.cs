@@ -144,11 +144,10 @@ namespace mivaVel.Resources
 
         public static MediaElement GetRandomCompliment()
         {
-            // Draws from both kinds of compliment keys; returns null when there are none. Only
-            // "_Compliment" keys give the text shown with the sound.
-            if (m_allComplimentKeys.Count <= 0) return null;
+            // Draws only from the "_ICompliment" keys; returns null when there are none.
+            if (m_iComplimentKeys.Count <= 0) return null;
 
-            string key = m_allComplimentKeys[TableManager.Random.Next(m_allComplimentKeys.Count)];
+            string key = m_iComplimentKeys[TableManager.Random.Next(m_iComplimentKeys.Count)];
             MediaElement media_element = new MediaElement();
             media_element.SetManualPlayback(true);
             media_element.SetSource((byte[])SoundLibrary.ResourceManager.GetObject(key, SoundLibrary.Culture));
