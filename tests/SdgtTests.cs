@@ -19,7 +19,7 @@ public class SdgtTests
     [DllImport("user32stub")] static extern IntPtr SdgtStub_MouseTarget();
     [DllImport("user32stub")] static extern int SdgtStub_CursorCount();
 
-    const ushort LeftDown = 0x0001, LeftUp = 0x0002, RightDown = 0x0004, Wheel = 0x0400;
+    const ushort LeftDown = 0x0001, LeftUp = 0x0002, RightDown = 0x0004, RightUp = 0x0008, Wheel = 0x0400;
     static readonly IntPtr Mouse0 = new IntPtr(201), Mouse1 = new IntPtr(202);
 
     static SdgManager Start()
@@ -88,7 +88,7 @@ public class SdgtTests
         form.Controls.Add(child);
         var events = new List<string>();
         form.SdgMouseDown += (s, e) => events.Add("down " + (s == child) + " " + e.ID + " " + e.X + "," + e.Y);
-        form.SdgMouseUp += (s, e) => events.Add("up " + (s == child) + " " + e.ID);
+        form.SdgMouseUp += (s, e) => events.Add("up " + (s == child) + " " + e.ID + " " + e.Button);
         form.SdgMouseClick += (s, e) => events.Add("click " + (s == child) + " " + e.ID);
         form.Show();
         SdgManager manager = Start();
@@ -101,8 +101,15 @@ public class SdgtTests
             // A press beside the form reaches no widget.
             manager.Mice[0].LocationAbs = new Point(form.Left - 50, form.Top + 20);
             Input(Mouse0, LeftDown, 0, 0, 0);
+            // Moved onto the child, that mouse presses Right there: the widget gets the up of
+            // Right only, not of Left, which was pressed beside the form.
+            manager.Mice[0].LocationAbs = manager.Mice[1].LocationAbs;
+            Input(Mouse0, RightDown, 0, 0, 0);
+            Input(Mouse0, LeftUp, 0, 0, 0);
+            Input(Mouse0, RightUp, 0, 0, 0);
 
-            Assert.Equal(new[] { "down True 1 60,60", "up True 1", "click True 1" }, events);
+            Assert.Equal(new[] { "down True 1 60,60", "up True 1 Left", "click True 1",
+                                 "down True 0 60,60", "click True 0", "up True 0 Right", "click True 0" }, events);
         }
         finally
         {

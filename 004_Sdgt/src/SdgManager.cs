@@ -193,14 +193,14 @@ namespace Sdgt
             }
             if (mouse.Focus != null)
             {
-                mouse.MouseButtonsOnWidget++;
+                mouse.MouseButtonsOnWidget |= (int)button;
                 mouse.Focus.OnSdgMouseDown(ToClient(mouse.ControlFocus, mouse, id, button, 0));
             }
         }
 
         /// <summary>
-        /// The release goes to the pressed widget as a mouse up and to the widget under the
-        /// pointer as a click.
+        /// The release of a button pressed on the widget goes to it as a mouse up; any release goes
+        /// to the widget under the pointer as a click.
         /// </summary>
         private void ButtonUp(Mouse mouse, int id, MouseButtons button)
         {
@@ -209,9 +209,9 @@ namespace Sdgt
             if (MouseUp != null)
                 MouseUp(this, e);
 
-            if (mouse.Focus != null && mouse.MouseButtonsOnWidget > 0)
+            if (mouse.Focus != null && (mouse.MouseButtonsOnWidget & (int)button) != 0)
             {
-                mouse.MouseButtonsOnWidget--;
+                mouse.MouseButtonsOnWidget &= ~(int)button;
                 mouse.Focus.OnSdgMouseUp(ToClient(mouse.ControlFocus, mouse, id, button, 0));
             }
             Control control;
