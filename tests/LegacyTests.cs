@@ -86,11 +86,12 @@ public class LegacyTests
 
         InExecutableFolder(() => Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_GENERATE_STATISTICS));
 
-        // Three frames (two of two contacts, one of one) of two touches over 40 ms.
+        // Three frames (two of two contacts, one of one) of two touches over 40 ms: touch 1 lasts
+        // 40 ms, touch 2 the 1 ms between the two frames of its millisecond, 20 ms on average.
         string stat = Directory.GetFiles(Path.Combine(root, "Stat")).Single(f => Path.GetFileName(f) != "Summary.csv");
         Assert.StartsWith(Path.GetFileName(recording) + "_", Path.GetFileName(stat));
         string[] statLines = File.ReadAllLines(stat);
-        Assert.StartsWith("2,", statLines[4]);
+        Assert.StartsWith("2,20,", statLines[4]);
         Assert.EndsWith(",40", statLines[4]);
         Assert.Equal(new[] { "Number of Contacts,Frequency", "1,1", "2,2" }, statLines.Skip(6).Take(3));
 

@@ -872,13 +872,13 @@ namespace mivaVel.Legacy.Model
 
                         // A repeated ID inside one block of lines starts a new frame. Its tick is
                         // the line's own tick plus a growing step, so repeats on tick 1000 give
-                        // keys 1001, then 1002, then 1003. The step goes back to 1 at every blank
-                        // line.
+                        // keys 1001, then 1002, then 1003, after the block's first frame at 1000.
+                        // The step goes back to 1 at every blank line.
                         if (idCollection.Contains(cr.ID))
                         {
                             // Check if we have a duplicate contact record (could be from a difference contact point) by using the id as identifier
                             // Tally a new frame (adjust the playback frame to be in real time)
-                            currentTick += playBackIncrementer;
+                            currentTick += playBackIncrementer - 1; // The frame this closes
                             ++playBackIncrementer;
                             idCollection.Clear();
 
@@ -900,9 +900,10 @@ namespace mivaVel.Legacy.Model
                     }
                     else if (nextLine == "")  // A frame has ended in file close to the time interval of the application
                     {
-                        // A blank line closes a frame under the tick of the last line read. If
-                        // that tick is already a key, the frame is dropped and the earlier one
-                        // kept.
+                        // A blank line closes a frame under the tick of the last line read, plus
+                        // the step less one after repeats. If that tick is already a key, the
+                        // frame is dropped and the earlier one kept.
+                        currentTick += playBackIncrementer - 1;
                         if (!m_TimedContactRecords.Keys.Contains(currentTick))
                         {
                             // Add the contact records to list
