@@ -34,8 +34,9 @@ namespace mivaVel.Legacy
             }
 
             // Hidden until SetCanvasBackground gives it a source. It goes first, under every other
-            // child of the canvas.
+            // child of the canvas, and out of hit testing, so a contact on it still hits myParent.
             m_BackgroundImage = new Image();
+            m_BackgroundImage.IsHitTestVisible = false;
             m_BackgroundImage.Visibility = Visibility.Hidden;
             m_VisualInstruction = new VisualInstruction();
             m_VisualInstruction.Visibility = Visibility.Hidden;
