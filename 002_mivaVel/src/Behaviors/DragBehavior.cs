@@ -75,13 +75,18 @@ namespace mivaVel.Behaviors
                 UIElement parent = m_element.Parent as UIElement;
                 if (null != m_previousParent && (parent != m_previousParent))
                 {
+                    // A new parent skips this move and drops the baseline taken in the old
+                    // parent's coordinates.
                     m_previousParent = parent;
                     parent = null;
+                    m_dPreviousPositionX = null;
+                    m_dPreviousPositionY = null;
                 }
                 if (null == parent)
                 {
                     return;
                 }
+                m_previousParent = parent;
 
                 Point p = e.TouchContact.GetPosition(parent);
 

@@ -139,12 +139,15 @@ namespace mivaVel.Behaviors
 			{
 				m_previousParent = parent;
 				parent = null;	// not compatible, can't calculate
+				m_dPreviousPositionX = null;
+				m_dPreviousPositionY = null;
 			}
 
 			if (null == parent)
 			{
 				return;
 			}
+			m_previousParent = parent;
 
 			// we continue processing the touchcontact, process this touch contact
 

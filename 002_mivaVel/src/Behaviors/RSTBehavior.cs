@@ -134,9 +134,16 @@ namespace mivaVel.Behaviors
 
                 if (m_previousParent != null && parent != m_previousParent)
                 {
+                    // A new parent skips this move and drops the baselines taken in the old
+                    // parent's coordinates.
                     m_previousParent = parent;
 
                     parent = null;
+                    this.m_dPreviousKeyPositionX = null;
+                    this.m_dPreviousKeyPositionY = null;
+                    this.m_dPreviousPositionX = null;
+                    this.m_dPreviousPositionY = null;
+                    this.m_dPreviousDistance = null;
                 }
 
                 // With no UIElement parent there is no frame for the centroid, so the move is
@@ -145,6 +152,7 @@ namespace mivaVel.Behaviors
                 {
                     return;
                 }
+                m_previousParent = parent;
 
                 // The centroid is averaged in element coordinates and then mapped to the parent,
                 // so it stays tied to one element point when the transforms change below. For

@@ -102,8 +102,13 @@ namespace mivaVel.Behaviors
                     // AssociatedObject MoveTransform is transitioning to
                     // new coordinate system
                     // ... so skip this frame 
+                    // and clear the history, which is in the old parent's coordinates
                     m_previousParent = parent;
                     parent = null;
+                    m_dPreviousKeyPositionX = null;
+                    m_dPreviousKeyPositionY = null;
+                    m_dPreviousPositionX = null;
+                    m_dPreviousPositionY = null;
                 }
 
                 // Without a UIElement parent there is no coordinate space for GetPosition, so the
@@ -112,6 +117,7 @@ namespace mivaVel.Behaviors
                 {
                     return;
                 }
+                m_previousParent = parent;
 
                 // 1. Calculate center of mass of all touch contacts - CenterOfMass
                 Point centerOfMass = new Point(0, 0);

@@ -77,7 +77,8 @@ namespace mivaVel.Controls {
 
 			// Setting the same corner again does nothing, not even a re-arrange.
 			if (oldDock != newDock) {
-				if (animate) {
+				// Only an open element slides out and back in; a closed one moves as below.
+				if (animate && CornerDockState.CornerDockOpen == oldState) {
 					AnimateCornerDockChange(element, oldDock, newDock);
 				} else {
 					// Keeps the current state, so a closed element moves to the new corner and

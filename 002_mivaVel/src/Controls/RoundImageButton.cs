@@ -149,7 +149,8 @@ namespace mivaVel.Controls
 
             // Update curvitude properties to create higher resolution image
             m_curve.Size = (int)(2 * Math.Max(this.Width, this.Height));
-            m_curve.FontSize = m_curve.Size / 24;
+            // A FontSize set on the button is kept; otherwise the font follows the size.
+            m_curve.FontSize = ReadLocalValue(FontSizeProperty) == DependencyProperty.UnsetValue ? m_curve.Size / 24 : FontSize;
 
             m_curve.ShadowSize = m_curve.Size;
 
@@ -385,13 +386,15 @@ namespace mivaVel.Controls
 
         private void RenderCurvedLabel()
         {
-            // Empty text skips rendering and leaves m_label.Source as it was.
+            // Empty text skips rendering and clears the label.
             if (m_text != string.Empty)
             {
                 BitmapSource label = m_curve.RenderCurvedText(m_text);
 
                 m_label.Source = label;
             }
+            else
+                m_label.Source = null;
         }
 
         #endregion

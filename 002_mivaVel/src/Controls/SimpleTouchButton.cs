@@ -69,7 +69,9 @@ namespace mivaVel.Controls
             // off it, so the overlay can be removed.
             e.TouchContact.Capture(this);
 
-            this.Children.Add(this.pressedShape);
+            // A second finger finds the overlay already shown.
+            if (!this.Children.Contains(this.pressedShape))
+                this.Children.Add(this.pressedShape);
 
             // The overlay covers the whole button from its top-left corner, sized at the moment of
             // the press.

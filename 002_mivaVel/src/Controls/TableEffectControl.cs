@@ -331,8 +331,10 @@ namespace mivaVel.Controls
             if (0 == m_effectQueue.Count) AllTableEffectsCompleted = null;
             
             if( callback != null ) {
-                // The wrapper drops the event arguments, because the callback takes none.
-                TableEffectEventHandler callbackWrapper = (s, e) => callback();
+                // The wrapper drops the event arguments, because the callback takes none, and
+                // removes itself so that a later drain does not run the callback again.
+                TableEffectEventHandler callbackWrapper = null;
+                callbackWrapper = (s, e) => { AllTableEffectsCompleted -= callbackWrapper; callback(); };
                 AllTableEffectsCompleted += callbackWrapper;
             }
             
@@ -365,7 +367,8 @@ namespace mivaVel.Controls
                 // Peek rather than Dequeue keeps the next effect at the head while it plays.
                 if (m_effectQueue.Count > 0)
                 {
-                    // Play the next effect...
+                    // Play the next effect, whose fade has not been started yet...
+                    m_bIsPlayingEffect = false;
                     PlayEffect(m_effectQueue.Peek());
                 }
                 else

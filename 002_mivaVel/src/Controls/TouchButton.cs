@@ -85,8 +85,8 @@ namespace mivaVel.Controls
 				// released outside the button.
 				OnClick();
 				e.TouchContact.Release();
-				// Timers are stopped only while AutoRepeat is true. If it was switched off during
-				// a hold, the IsPressed check in the tick handler prevents further clicks.
+				// Timers are stopped here only while AutoRepeat is true. Switching it off stops
+				// them at once, so no repeat carries into a later press.
 				if(AutoRepeat)
 				{
 				    startRepeatTimer.Stop();
@@ -108,6 +108,11 @@ namespace mivaVel.Controls
 			set
 			{
                 this.bAutoRepeat = value;
+                if (!value)
+                {
+                    startRepeatTimer.Stop();
+                    repeatTimer.Stop();
+                }
 			}
 		}
 		#endregion

@@ -110,6 +110,7 @@ namespace mivaVel.Extensions
             Size corrected = new Size(width, height);
             frameworkElement.Measure(corrected);
             frameworkElement.Arrange(new Rect(corrected));
+            frameworkElement.RenderTransform = transform;
 
             // Adding the element to the holder grid makes the grid its parent, so the element must
             // not already have one, and it stays in the grid afterwards.
