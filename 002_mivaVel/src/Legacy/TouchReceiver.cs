@@ -11,6 +11,7 @@ namespace mivaVel.Legacy {
         TcpClient mySocket;
         MultitouchHandler myTouchHandler;
         DispatcherTimer m_myTimer;
+        bool m_bDisconnected = false;
 
         public TouchReceiver(MultitouchHandler multi)
         {
@@ -35,6 +36,11 @@ namespace mivaVel.Legacy {
 
         public void Disconnect()
         {
+            // No socket or timer exists when table input was available.
+            if (null == mySocket)
+                return;
+            m_bDisconnected = true;
+            m_myTimer.Stop();
             mySocket.Close();
         }
 
@@ -48,21 +54,30 @@ namespace mivaVel.Legacy {
 
         public void ConnectDone(IAsyncResult ar)
         {
+            // A closed socket completes its pending call; after Disconnect nothing reconnects.
+            if (m_bDisconnected)
+                return;
             try
             {
                 if (!mySocket.Connected) // This is not an error!!  It means the connection wasn't made yet.
                 {
+                    // The failed attempt is ended and its client closed, since a TcpClient whose
+                    // connect failed is not reused. The next attempt gets a new one.
+                    try { mySocket.EndConnect(ar); } catch (SocketException) { }
+                    mySocket.Close();
+                    mySocket = new TcpClient();
                     m_myTimer.Start();
                     return;
                 }
-                // EndConnect is reached only when Connected is true. A failure here drops the
-                // socket, since a closed TcpClient cannot be reused.
+                // Connected is true here. A failure here drops the socket, since a closed TcpClient
+                // cannot be reused.
                 mySocket.EndConnect(ar);
                 mySocket.GetStream().BeginRead(m_data, 0, kDataSize, ReceiveCallback, null);
             }
 
             catch (Exception ) 
             {
+                mySocket.Close();
                 mySocket = new TcpClient();
                 StartConnectTimer(null, null);
             }
@@ -70,6 +85,8 @@ namespace mivaVel.Legacy {
 
         public void ReceiveCallback(IAsyncResult ar)
         {
+            if (m_bDisconnected)
+                return;
             try
             {
                 int bytesReceived = mySocket.GetStream().EndRead(ar);
@@ -93,6 +110,7 @@ namespace mivaVel.Legacy {
             }
             catch (Exception)
             {
+                mySocket.Close();
                 mySocket = new TcpClient();
                 StartConnectTimer(null, null);
             }
