@@ -36,8 +36,8 @@ namespace mivaVel.Legacy
             {
                 m_pointerid = -1;
                 m_ToggleButton = t;
-                // Null when the toggle button has no ancestor whose type is exactly ComboBox,
-                // because GetParentOfType does not match subclasses.
+                // GetMultipointHandlerForPrimitive makes this adapter only for a toggle button with
+                // an ancestor whose type is exactly ComboBox, so this is never null.
                 myCombo = GetParentOfType(t, typeof(ComboBox)) as ComboBox;
             }
             /// <summary>
@@ -298,12 +298,14 @@ namespace mivaVel.Legacy
 
             /// <summary>
             /// Runs every RepeatButton.Interval milliseconds while the pointer stays on the button.
-            /// It always calls LineDown, whichever repeat button was pressed.
+            /// It runs the button's own command, as a click does, so each scroll bar button
+            /// scrolls its own way.
             /// </summary>
             public void ButtonTick(object sender, EventArgs e)
             {
-                if (bMouseInButton)
-                    m_viewer.LineDown();
+                System.Windows.Input.RoutedCommand command = m_button.Command as System.Windows.Input.RoutedCommand;
+                if (bMouseInButton && null != command)
+                    command.Execute(m_button.CommandParameter, m_button);
             }
             public PointerType OnPointerDown(int ID, Point pt)
             {
@@ -326,7 +328,7 @@ namespace mivaVel.Legacy
 
                             // One line step happens at once on press; the timer then repeats at
                             // the button's own Interval.
-                            m_viewer.LineDown();
+                            ButtonTick(this, EventArgs.Empty);
 
                             myTimer = new DispatcherTimer();
                             myTimer.Interval = new TimeSpan(0, 0, 0, 0, m_button.Interval);
@@ -352,7 +354,10 @@ namespace mivaVel.Legacy
                             {
                                 double dT = m_track.ValueFromPoint(pt);
 
-                                m_viewer.ScrollToVerticalOffset(dT);
+                                if (m_track.Orientation == Orientation.Horizontal)
+                                    m_viewer.ScrollToHorizontalOffset(dT);
+                                else
+                                    m_viewer.ScrollToVerticalOffset(dT);
 
                                 // Snap it
 
@@ -422,7 +427,10 @@ namespace mivaVel.Legacy
 
                     double dOld = m_viewer.VerticalOffset;
 
-                    m_viewer.ScrollToVerticalOffset(d);
+                    if (m_track.Orientation == Orientation.Horizontal)
+                        m_viewer.ScrollToHorizontalOffset(d);
+                    else
+                        m_viewer.ScrollToVerticalOffset(d);
                 }
 
                 if (m_button != null)
@@ -580,9 +588,8 @@ namespace mivaVel.Legacy
 
             ToggleButton t = GetParentOfType(element, typeof(ToggleButton)) as ToggleButton;
 
-            // Any ToggleButton matches here, not only one in a combo box, so the adapter's combo
-            // may be null.
-            if (t != null)
+            // Only a ToggleButton in a combo box matches here, since the adapter needs the combo.
+            if (t != null && GetParentOfType(t, typeof(ComboBox)) != null)
             {
                 MPComboBoxToggleButton p = new MPComboBoxToggleButton(t);
 
