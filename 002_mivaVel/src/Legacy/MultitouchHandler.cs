@@ -330,8 +330,9 @@ namespace mivaVel.Legacy
 
         void m_ActiveWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            // SDG that was switched on before the window loaded is started here.
-            if (m_bSdgEnabled)
+            // SDG that was switched on before the window loaded is started here, unless its
+            // setter already made the manager.
+            if (m_bSdgEnabled && null == m_SdgManager)
             {
                 InitializeSdg();
             }
@@ -719,7 +720,7 @@ namespace mivaVel.Legacy
             // buttons do nothing.
             if (m_ActiveWindowLeftButtonDown)
             {
-                this.HandleMouseUpEvent(e.GetPosition(null));
+                this.HandleMouseUpEvent(m_ActiveWindow.PointToScreen(e.GetPosition(m_ActiveWindow)));
                 m_ActiveWindowLeftButtonDown = false;
             }
         }
@@ -728,7 +729,7 @@ namespace mivaVel.Legacy
         {
             if (m_ActiveWindowLeftButtonDown)
             {
-                this.HandleMouseMoveEvent(e.GetPosition(null));
+                this.HandleMouseMoveEvent(m_ActiveWindow.PointToScreen(e.GetPosition(m_ActiveWindow)));
             }
         }
 
@@ -736,7 +737,7 @@ namespace mivaVel.Legacy
         {
             if (e.ChangedButton == MouseButton.Left)
             {
-                this.HandleMouseDownEvent(e.GetPosition(null));
+                this.HandleMouseDownEvent(m_ActiveWindow.PointToScreen(e.GetPosition(m_ActiveWindow)));
                 m_ActiveWindowLeftButtonDown = true;
             }
         }
@@ -897,6 +898,7 @@ namespace mivaVel.Legacy
             public int id;
             public MultiTouchClient HandledBy = null;
             public bool bHandledThisTime = false;
+            public bool bClickedDirectly = false;
             private MultitouchHandler m_MultiTouchHandler = null;
 
             private Size size = new Size(10, 10);
@@ -1164,17 +1166,17 @@ namespace mivaVel.Legacy
                     Quavedex.QUAVEDEXGetContactData(lcv, out tid, out state, out tick, out type, out x, out y, out DX, out DY, out W, out H, out O_, out I, out PW, out PH);
                     if (state != _SBCSDK_CONTACT_STATE.IGNORED)
                     {
-                        ProcessContact(contacts, contactIndex, type, tick, (int)x, (int)y, (int)W, (int)H, (int)PW, (int)PH, (int)DX, (int)DY, (int)I, 0, (int)O_);
+                        ProcessContact(contacts, contactIndex, tid, tick, (int)x, (int)y, (int)W, (int)H, (int)PW, (int)PH, (int)DX, (int)DY, (int)I, type, (int)O_);
                         ++contactIndex;
                         if (m_fTouchDebugging)
                         {
                             if (state == _SBCSDK_CONTACT_STATE.DOWN)
                             {
-                                tev.ContactRecords.Add(new ContactRecord(type, ContactState.DOWN, x, y, DX, DY, W, H, O_, I, PW, PH));
+                                tev.ContactRecords.Add(new ContactRecord(tid, ContactState.DOWN, x, y, DX, DY, W, H, O_, I, PW, PH));
                             }
                             else if (state == _SBCSDK_CONTACT_STATE.MOVE)
                             {
-                                tev.ContactRecords.Add(new ContactRecord(type, ContactState.MOVE, x, y, DX, DY, W, H, O_, I, PW, PH));
+                                tev.ContactRecords.Add(new ContactRecord(tid, ContactState.MOVE, x, y, DX, DY, W, H, O_, I, PW, PH));
                             }
                         }
                     }
@@ -1182,13 +1184,13 @@ namespace mivaVel.Legacy
                     {
                         if (m_fTouchDebugging)
                         {
-                            tev.ContactRecords.Add(new ContactRecord(type, ContactState.UP, x, y, DX, DY, W, H, O_, I, PW, PH));
+                            tev.ContactRecords.Add(new ContactRecord(tid, ContactState.UP, x, y, DX, DY, W, H, O_, I, PW, PH));
                         }
                     }
 
                     if (m_fLogData)
                     {
-                        m_LogString += "," + type + "," + x + "," + y + "," + H + "," + W + "," + O_ + "," + I + "\r\n";
+                        m_LogString += "," + tid + "," + x + "," + y + "," + H + "," + W + "," + O_ + "," + I + "\r\n";
                     }
                 }
             }
@@ -1651,7 +1653,9 @@ namespace mivaVel.Legacy
                     if (PrimitiveOverrides.HandleClickDirectly(itemHit))
                     {
                         // The pointer keeps the default marker but HandledBy stays null, so its
-                        // moves go through the no-handler path in HandleContactMove.
+                        // moves go through the no-handler path in HandleContactMove, which does
+                        // not restart it, so the click is sent once.
+                        p.bClickedDirectly = true;
                         p.ShowAdorner(PointerType.PT_DEFAULT);
                         return true;
                     }
@@ -1726,9 +1730,10 @@ namespace mivaVel.Legacy
                             as UIElement;
 
                 // A pointer with no handler that slides onto a control other than myParent is
-                // restarted there. The old entry is released and a fresh PointerInfo replaces it
-                // under the same id. ContactUp and ContactDown are not raised for this.
-                if (null != itemHit && myParent != itemHit)
+                // restarted there, unless its down was a direct click. The old entry is released
+                // and a fresh PointerInfo replaces it under the same id. ContactUp and ContactDown
+                // are not raised for this.
+                if (null != itemHit && myParent != itemHit && !PointerMap[ID].bClickedDirectly)
                 {
                     HandleContactUp(ID, pt, sz, angle);
                     HandleContactDown(ID, pt, sz, angle);
