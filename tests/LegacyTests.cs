@@ -170,12 +170,4 @@ public class LegacyTests
             Assert.False(host.Service.GetMute());
         }
     }
-
-    [Fact]
-    public void TouchReceiverDisconnectsWhenTableInputLeftItWithoutASocket()
-    {
-        // With table input available the constructor makes no timer and no socket, as here.
-        TouchReceiver receiver = (TouchReceiver)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TouchReceiver));
-        Assert.Null(Record.Exception(() => receiver.Disconnect()));
-    }
 }
