@@ -132,6 +132,18 @@ public class SdgtTests
             Assert.Equal(new Point(p.X, p.Y + 10), mouse.Location);
             Input(Mouse1, 0, 0, 0, 10);
             Assert.Equal(new Point(p.X - 10, p.Y + 10), mouse.Location);
+            // A new cursor keeps the rotation, and it reads back as set.
+            mouse.Cursor = Cursors.Hand;
+            p = mouse.Location;
+            Input(Mouse1, 0, 0, 10, 0);
+            Assert.Equal(new Point(p.X, p.Y + 10), mouse.Location);
+            Assert.Equal(90, mouse.DegreeRotation);
+            // Turning the image only leaves moves unrotated, also after a cursor change.
+            mouse.RotateCursorImageOnly = 90;
+            mouse.Cursor = Cursors.Arrow;
+            p = mouse.Location;
+            Input(Mouse1, 0, 0, 10, 0);
+            Assert.Equal(new Point(p.X + 10, p.Y), mouse.Location);
 
             // Past the right edge of the virtual screen only the X part is dropped.
             mouse = manager.Mice[0];

@@ -251,8 +251,8 @@ namespace Sdgt
                 m_MouseButtonsOnWidget = 0;
                 m_lastPoint = new Point(0, 0);
                 // 360 rather than 0 acts as "no rotation" here; DegreeRotation also maps 0 to 360.
-                // The matrix is still identity at this point.
-                m_DegreeRotation = 360;
+                // It is stored negated, as DegreeRotation stores it. The matrix is still identity.
+                m_DegreeRotation = -360;
                 m_Font = new Font("Arial", 10); m_Brush = new SolidBrush(Color.Black);
                 m_Text = null;
                 m_TextLocation = new Point(20, 30);
@@ -491,9 +491,11 @@ namespace Sdgt
                         // Draws the cursor bitmap at the origin, scaled to the cursor size.
                         e.Graphics.DrawImage(bmp, new Rectangle(new Point(0, 0), m_Cursor.Size));
                     }
+                    bmp.Dispose();
+                    icon.Dispose();
                 }
                 else
-                    m_Cursor.Draw(e.Graphics, this.Bounds);
+                    m_Cursor.Draw(e.Graphics, this.ClientRectangle);
                 if (null != m_Text)
                 {
                     // The caption is drawn under the same transform, so it rotates along with the
@@ -503,8 +505,8 @@ namespace Sdgt
             }
             /// <summary>
             /// Assigning a cursor picks up its hotspot. Re-applying DegreeRotation refreshes the
-            /// rotation state and resizes the window for the new image. value must not be null,
-            /// because its Handle is read at once.
+            /// rotation state, keeping delta rotation on or off as it was, and resizes the window
+            /// for the new image. value must not be null, because its Handle is read at once.
             /// </summary>
             public Cursor myCursor
             {
@@ -516,7 +518,9 @@ namespace Sdgt
                     Win32.GetIconInfo(value.Handle, ref iconinfo);
                     m_Hotspot = new Point(iconinfo.xHotspot, iconinfo.yHotspot);
                     m_Cursor = value;
+                    bool rotateDelta = m_RotateDelta;
                     DegreeRotation = DegreeRotation;
+                    m_RotateDelta = rotateDelta;
                     ResizeWindow();
                 }
                 get
@@ -648,7 +652,7 @@ namespace Sdgt
             {
                 get
                 {
-                    return m_DegreeRotation;
+                    return -1 * m_DegreeRotation;
                 }
                 // Ignored while m_sCursor is set. Otherwise this also turns on delta rotation,
                 // undoing any earlier RotateCursorImageOnly.
@@ -661,9 +665,7 @@ namespace Sdgt
                         // values set here.
                         if (0 == value)
                             value = 360;
-                        // Stored negated. Reading the property back returns the negated value, so
-                        // setting it to its own value, as myCursor does, flips the sign on every
-                        // call.
+                        // Stored negated; the getter negates it back, so the property reads as set.
                         value *= -1;
                         m_DegreeRotation = value;
                         m_RotateDelta = true;

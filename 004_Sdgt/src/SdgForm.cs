@@ -18,9 +18,8 @@ namespace Sdgt
 		{
 			FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			TopMost = true;
-			// Form.Opacity runs from 0.0 to 1.0 and larger values are clamped to full opacity, so
-			// 50.0 gives an opaque form, not a half-transparent one.
-			Opacity = 50.0;
+			// Half transparent: Form.Opacity runs from 0.0 to 1.0.
+			Opacity = 0.5;
 			this.Size = new Size(200, 200);
 		}
 
