@@ -104,11 +104,11 @@ namespace mivaVel.Legacy
 			DestinationAngle = 180;
 			
 			DoubleAnimation myDoubleAnimationX = new DoubleAnimation();
-			myDoubleAnimationX.From = myPosition.X;
-			// Moves the button one full size right and down, from (924, 668) to (1024, 768) in the
-			// example above. FillBehavior.Stop returns the transform to its base value when the
-			// animation ends.
-			myDoubleAnimationX.To = myPosition.X + Width;
+			myDoubleAnimationX.From = myPosition.X + Width;
+			// Slides the button in from one full size right and down, from (1024, 768) to (924, 668)
+			// in the example above. FillBehavior.Stop returns the transform to its base value, the
+			// end point, when the animation ends.
+			myDoubleAnimationX.To = myPosition.X;
 			myDoubleAnimationX.BeginTime = TimeSpan.FromMilliseconds(animateTime);
 			myDoubleAnimationX.Duration = TimeSpan.FromMilliseconds(animateTime);
 			myDoubleAnimationX.FillBehavior = FillBehavior.Stop;
@@ -119,8 +119,8 @@ namespace mivaVel.Legacy
 			myPosition.BeginAnimation(TranslateTransform.XProperty, myDoubleAnimationX);
 			
 			DoubleAnimation myDoubleAnimationY = new DoubleAnimation();
-			myDoubleAnimationY.From = myPosition.Y;
-			myDoubleAnimationY.To = myPosition.Y + Height;
+			myDoubleAnimationY.From = myPosition.Y + Height;
+			myDoubleAnimationY.To = myPosition.Y;
 			myDoubleAnimationY.BeginTime = TimeSpan.FromMilliseconds(animateTime);
 			myDoubleAnimationY.Duration = TimeSpan.FromMilliseconds(animateTime);
 			myDoubleAnimationY.FillBehavior = FillBehavior.Stop;

@@ -51,7 +51,7 @@ namespace mivaVel.Legacy
 
         private MPDocumentCameraWrapper() { }
         /// <summary>
-        /// Releases the device only if initialization had succeeded.
+        /// Releases the device only if initialization had succeeded and Release has not run.
         /// </summary>
         ~MPDocumentCameraWrapper()
         {
@@ -140,15 +140,18 @@ namespace mivaVel.Legacy
         }
         public int GetFPS()
         {
-            // Unlike the other methods, this calls the native library without checking mReady.
-            return fnGetFPS();
+            // -1 stands for not initialized, as in GetStatus.
+            if (!mReady)
+                return -1;
+            else
+                return fnGetFPS();
         }
         public bool Release()
         {
             if (!mReady)
                 return false;
-            else
-                return fnReleaseDocumentScanner();
+            mReady = false;
+            return fnReleaseDocumentScanner();
         }
         public int GetStatus()
         {

@@ -112,9 +112,9 @@ namespace mivaVel.Legacy
             get
             {
                 // Reads only the top block, since all four are set together. Without a prior
-                // SolidColorBrush background, brush is null here.
+                // SolidColorBrush background, brush is null here and reads as transparent.
                 SolidColorBrush brush = m_EffectTextBlocks[0].Background as SolidColorBrush;
-                return brush.Color;
+                return brush == null ? Colors.Transparent : brush.Color;
             }
             set
             {
