@@ -59,10 +59,11 @@ namespace mivaVel.Input
                 //Retrieve touch contacts as an IEnumerable
                 List<TouchContact> newTouchContacts = new List<TouchContact>(m_TouchContacts.Count);
 
-                foreach (TouchContact touchContact in m_TouchContacts.Values)
-                {
-                    newTouchContacts.Add(touchContact);
-                }
+                lock(this)
+                    foreach (TouchContact touchContact in m_TouchContacts.Values)
+                    {
+                        newTouchContacts.Add(touchContact);
+                    }
 
                 //Return as a read-only collection to prevent modifications outside of the device
                 return newTouchContacts.AsReadOnly();

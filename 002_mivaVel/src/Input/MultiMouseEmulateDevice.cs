@@ -102,6 +102,7 @@ namespace mivaVel.Input
             {
                 RemoveContact(mouseMode.Contact);
                 mouseMode.Contact = null;
+                CalculateCenter();
             }
         }
 

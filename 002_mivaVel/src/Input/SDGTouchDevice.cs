@@ -233,7 +233,8 @@ namespace mivaVel.Input
                 this.m_touchContacts.Add(0 - e.ID, contact);
             }
 
-            contact.Intensity = m_MousePressure[e.ID];
+            if (null != m_MousePressure && e.ID < m_iMiceCount)
+                contact.Intensity = m_MousePressure[e.ID];
             contact.Angle = 0;
 
             // The angle stays 0 when the manager is gone or the ID is outside its mouse list.

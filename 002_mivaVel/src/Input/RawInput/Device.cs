@@ -140,7 +140,7 @@ namespace mivaVel.Input.RawInput
             /// WM_INPUT message: The lParam is a handle to the raw input structure.
             rawInput.header.dwSize = Marshal.SizeOf(rawInput.header);
             int result = GetRawInputData(intPtr, (int)RawInputCommand.Input, ref rawInput, ref size, Marshal.SizeOf(rawInput.header));
-            if (result != 0)
+            if (result == -1)
             {
                 int lastWin32Err = Marshal.GetLastWin32Error();
 #if DEBUG

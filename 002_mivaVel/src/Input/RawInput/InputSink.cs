@@ -122,10 +122,11 @@ namespace mivaVel.Input.RawInput
             {
                 new RawInputDevice()
                 {
-                    // HID usage page 1 (generic desktop) with usage 2 selects mice only.
+                    // HID usage page 1 (generic desktop) with usage 2 selects mice only. The sink
+                    // window is never in the foreground, so it takes input in the background.
                     usUsagePage = 1,
                     usUsage = 2,
-                    dwFlags = RawInputDeviceFlag.None,
+                    dwFlags = RawInputDeviceFlag.InputSink,
                     hwndTarget = hWnd
                 }
             };

@@ -18,6 +18,7 @@ namespace mivaVel.Input.RawInput
 		Exclude		    = 0x00000010,
 		PageOnly		= 0x00000020,
 		NoLegacy		= 0x00000030,
+		InputSink		= 0x00000100,	// receive input when not in the foreground
 		AppKeys		    = 0x00000400,	// keyboard only
 		/// <summary>
 		/// CaptureMouse and NoHotkeys share 0x200. Which one applies depends on the device type, as
@@ -101,7 +102,7 @@ namespace mivaVel.Input.RawInput
 		[FieldOffset(2)]
 		public RawMouseUnion mouseUnion;
 
-		[FieldOffset(6)]
+		[FieldOffset(8)]
 		public int ulRawButtons;
 
 		[FieldOffset(12)]
