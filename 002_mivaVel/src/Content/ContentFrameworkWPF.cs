@@ -34,7 +34,7 @@ namespace mivaVel.Content
         {
             // The application switcher reads from the "Home" folder rather than a folder of its
             // own name. The name comparison ignores case.
-            return m_loadUri + (m_applicationName.ToUpper().Equals(APPLICATION_SWITCHER_NAME) ? HOME_FOLDER_NAME : m_applicationName) + "\\";
+            return m_loadUri + "\\" + (m_applicationName.ToUpper().Equals(APPLICATION_SWITCHER_NAME) ? HOME_FOLDER_NAME : m_applicationName) + "\\";
         }
         #endregion
 
@@ -68,7 +68,7 @@ namespace mivaVel.Content
                         OnLoaded(new ContentEventArgs(bi, fileName, null, false));
                         return true;
                     }
-                    catch (FileFormatException ffe)
+                    catch (Exception ffe) when (ffe is FileFormatException || ffe is ArgumentException)
                     {
                         Debug.WriteLine(ffe.Message);
                         Debug.WriteLine(fileName);
@@ -153,6 +153,7 @@ namespace mivaVel.Content
             if (File.Exists(sFileName))
             {
                 XDocument document;
+                Exception error = null;
                 try
                 {
                     // DTDs are ignored and no resolver is set, so a DOCTYPE neither fails the load
@@ -167,12 +168,13 @@ namespace mivaVel.Content
                         document = XDocument.Load(reader);
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
                     document = null;
+                    error = e;
                 }
-                OnLoaded(new ContentEventArgs(document, fileName, null, false));
-                return true;
+                OnLoaded(new ContentEventArgs(document, fileName, error, false));
+                return error == null;
             }
             else
             {
@@ -186,10 +188,9 @@ namespace mivaVel.Content
             string sFileName = m_loadUri + "\\" + m_applicationName + "\\" + fileName;
             if (File.Exists(sFileName))
             {
-                // FileMode.Open with no FileAccess opens for read and write. A read-only file, or
-                // one another process holds open for writing, throws here and the exception leaves
-                // LoadText.
-                FileStream fs = new FileStream(sFileName, FileMode.Open);
+                // Opened for reading only, so a read-only file loads. One another process holds
+                // open for writing throws here and the exception leaves LoadText.
+                FileStream fs = new FileStream(sFileName, FileMode.Open, FileAccess.Read);
                 StreamReader sr = new StreamReader(fs);
                 String Content = sr.ReadToEnd();
                 sr.Close();
@@ -210,7 +211,7 @@ namespace mivaVel.Content
             try
             {
                 Object content = null;
-                using (Stream file = new FileStream(sFileName, FileMode.Open))
+                using (Stream file = new FileStream(sFileName, FileMode.Open, FileAccess.Read))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(type);
                     content = xmlSerializer.Deserialize(file);

@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Text;
 using System.Net.Sockets;
 using System.Diagnostics;
@@ -183,6 +184,16 @@ namespace mivaVel.Overlay
          */ 
         private const int MAX_TIMEOUT = 18000;
 
+        /*! 
+         * @var READ_TIMEOUT
+         * @static
+         * @constant
+         * 
+         * Specifies how long, in milliseconds, the acknowledgement thread waits
+         * for data before it checks the timeouts again.
+         */ 
+        private const int READ_TIMEOUT = 1000;
+
         /*!
          * @var overlayClient
          * @private
@@ -195,11 +206,12 @@ namespace mivaVel.Overlay
          * @var callbacks
          * @private
          * 
-         * Specifies the list of callback functions and callback objects.
+         * Specifies the list of callback functions and callback objects. Send threads add to it
+         * while the acknowledgement thread enumerates and removes, so it is a concurrent one.
          * 
          * @internal
          */
-        private Dictionary<int, OverlayCallback> callbacks;
+        private ConcurrentDictionary<int, OverlayCallback> callbacks;
 
         /*!
          * @var packetToken
@@ -258,7 +270,7 @@ namespace mivaVel.Overlay
             {
                 // The dictionary and the wait event must exist before Start, because
                 // ProcessAcknowledgements uses both as soon as it runs.
-                callbacks = new Dictionary<int, OverlayCallback>();
+                callbacks = new ConcurrentDictionary<int, OverlayCallback>();
                 callbacksThread = new Thread(ProcessAcknowledgements);
                 // A background thread does not keep the process alive on exit.
                 callbacksThread.IsBackground = true;
@@ -502,11 +514,13 @@ namespace mivaVel.Overlay
                     {
                         dispatcher.Invoke(callback);
                     }
+                    // The callback has run, so nothing is left waiting for an acknowledgement.
+                    return;
                 }
 
                 // Keyed by token so the acknowledgement carrying the same token can find and run
                 // this entry.
-                callbacks.Add(thisToken, new OverlayCallback()
+                callbacks.TryAdd(thisToken, new OverlayCallback()
                 {
                     Action = callback,
                     Dispatcher = dispatcher,
@@ -553,7 +567,8 @@ namespace mivaVel.Overlay
                     {
                         TimeSpan t = DateTime.Now - value.Value.SentTime;
                         // Example: a packet sent at 0 ms is due at 18000 ms. It runs only when the
-                        // loop next reaches here, so a blocking Read holds it back.
+                        // loop next reaches here, so the wait for data below holds it back by up to
+                        // READ_TIMEOUT.
                         if (t.TotalMilliseconds > MAX_TIMEOUT)
                         {
                             value.Value.Dispatcher.Invoke(value.Value.Action);
@@ -563,20 +578,29 @@ namespace mivaVel.Overlay
                 }
                 foreach (int expired in timedOut)
                 {
-                    callbacks.Remove(expired);
+                    callbacks.TryRemove(expired, out _);
                 }
 
-                // Reads only while the connection is up and something is pending. Read blocks
-                // until data arrives.
+                // Reads only while the connection is up and something is pending. It waits at
+                // most READ_TIMEOUT for data, then the loop checks the timeouts again.
                 if (overlayClient != null && overlayClient.Connected && callbacks.Count > 0)
                 {
                     try
                     {
                         NetworkStream stream = overlayClient.GetStream();
+                        if (!overlayClient.Client.Poll(READ_TIMEOUT * 1000, SelectMode.SelectRead))
+                            continue;
                         Byte[] buffer = new Byte[1024];
                         // One read may hold several packets, which the regex below separates. 1024
                         // bytes is 512 UTF-16 characters.
                         int length = stream.Read(buffer, 0, buffer.Length);
+                        // Zero bytes means the overlay closed the connection. Closing this end
+                        // clears Connected, so the catch below runs the pending callbacks.
+                        if (length == 0)
+                        {
+                            overlayClient.Close();
+                            throw new IOException("The overlay closed the connection.");
+                        }
 
                         string text = Encoding.Unicode.GetString(buffer, 0, length);
                         // The capture group makes Split keep each matched Packet in the result,
@@ -617,7 +641,7 @@ namespace mivaVel.Overlay
                                             }
 
                                             // remove it from the list
-                                            callbacks.Remove(t);
+                                            callbacks.TryRemove(t, out _);
                                         }
                                     }
                                 }

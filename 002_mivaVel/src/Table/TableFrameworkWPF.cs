@@ -24,6 +24,8 @@ namespace mivaVel.Table
         const string AltaRenRegistryKey = "HKEY_LOCAL_MACHINE\\Software\\SMART Technologies\\SMART Table";
 
         private bool m_bIsFullScreen = false;
+        // Multi-mouse was on when full screen was last left, so entering it turns it on again.
+        private bool m_bRestoreMultiMouse = false;
 
         private int kMinNumLearners = 1;
         private int kMaxNumLearners = 8;
@@ -120,7 +122,7 @@ namespace mivaVel.Table
                         {
                             window.WindowStyle = System.Windows.WindowStyle.None;
                             window.WindowState = System.Windows.WindowState.Maximized;
-							if(TouchInputManager.IsMultiMouseEnabled)
+							if(TouchInputManager.IsMultiMouseEnabled || m_bRestoreMultiMouse)
 							{
 								TouchInputManager.IsMultiMouseEnabled = true;
 							}
@@ -129,6 +131,7 @@ namespace mivaVel.Table
                         {
                             window.WindowStyle = System.Windows.WindowStyle.SingleBorderWindow;
                             window.WindowState = System.Windows.WindowState.Normal;
+                            m_bRestoreMultiMouse = TouchInputManager.IsMultiMouseEnabled;
 							if(TouchInputManager.IsMultiMouseEnabled)
 							{
 								TouchInputManager.IsMultiMouseEnabled = false;
@@ -219,10 +222,10 @@ namespace mivaVel.Table
         {
             try
             {
-                // FileMode.Open without FileAccess asks for read and write access. A read-only
-                // file, or one opened elsewhere for writing, counts as unopenable, and the probe
-                // moves on to the next path.
-                new FileStream(result, FileMode.Open).Close();
+                // Opened for reading only, so a read-only file counts as found. One opened
+                // elsewhere for writing counts as unopenable, and the probe moves on to the next
+                // path.
+                new FileStream(result, FileMode.Open, FileAccess.Read).Close();
                 return true;
             }
             catch (Exception)
@@ -233,8 +236,9 @@ namespace mivaVel.Table
 
         public override void BuildLocalizedStrings()
         {
-            // A missing strings file or a read failure leaves the current strings as they are and
-            // reports nothing.
+            // A missing strings file, or one that does not open, leaves the current strings as
+            // they are and reports nothing. A failure partway through, such as a repeated key,
+            // also reports nothing and leaves only the entries read before it.
             String result = GetLocalizedFilePath(StringsFilename);
 
 			if (String.IsNullOrEmpty(result))
@@ -244,7 +248,7 @@ namespace mivaVel.Table
 
             try
             {
-                using (FileStream fs = new FileStream(result, FileMode.Open))
+                using (FileStream fs = new FileStream(result, FileMode.Open, FileAccess.Read))
                 {
                     BuildLocalizedStringsDictionary(fs);
                 }

@@ -62,20 +62,29 @@ namespace mivaVel.Table
 
         private static void CheckMouse()
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(MOUSE_QUERY);
-            ManagementObjectCollection mouseList = searcher.Get();
-
-            if (mouseList.Count > 0)
+            // The flag is cleared however the check ends, so a failed query does not leave every
+            // later device change ignored.
+            try
             {
-                // CheckMouse may run on a pool thread, so the cursor is changed through the root
-                // control's Dispatcher.
-                TableManager.RootControl.Dispatcher.BeginInvoke(new Action(CursorOn));
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(MOUSE_QUERY))
+                using (ManagementObjectCollection mouseList = searcher.Get())
+                {
+                    if (mouseList.Count > 0)
+                    {
+                        // CheckMouse may run on a pool thread, so the cursor is changed through
+                        // the root control's Dispatcher.
+                        TableManager.RootControl.Dispatcher.BeginInvoke(new Action(CursorOn));
+                    }
+                    else
+                    {
+                        TableManager.RootControl.Dispatcher.BeginInvoke(new Action(CursorOff));
+                    }
+                }
             }
-            else
+            finally
             {
-                TableManager.RootControl.Dispatcher.BeginInvoke(new Action(CursorOff));
+                m_Busy = false;
             }
-            m_Busy = false;
         }
 
         private static void CursorOn()

@@ -107,6 +107,10 @@ namespace mivaVel.TextToSpeech
             {
               // Voice not loaded for the current locale; false is returned below
             }
+            finally
+            {
+                ss.Dispose();
+            }
             return false;
         }
 
@@ -289,9 +293,9 @@ namespace mivaVel.TextToSpeech
         }
 
         /// <summary>
-        /// A caller that already owns a slot keeps it: the slot is cancelled and reused, and the
-        /// handler is not added again. A new caller takes the slot at m_synthToBeUsed, and if that
-        /// slot is busy its owner loses it. At most NUM_SYNTHESIZERS callers are speaking at once.
+        /// A caller that already owns a slot keeps it: its prompt is cancelled and a fresh
+        /// synthesizer takes the slot with this call's handler. A new caller takes the slot at
+        /// m_synthToBeUsed, and if that slot is busy its owner loses it. At most NUM_SYNTHESIZERS callers are speaking at once.
         /// </summary>
         private void DoSpeak(Object sender, PromptBuilder prompt, EventHandler<SpeakCompletedEventArgs> handler, bool async)
         {
@@ -322,6 +326,14 @@ namespace mivaVel.TextToSpeech
                 if (index < m_SpeechSynthesizerList.Count)
                 {
                     m_SpeechSynthesizerList[index].SpeakAsyncCancelAll();
+                    // A fresh synthesizer takes the slot, so the cancelled prompt's completion no
+                    // longer maps to it and cannot remove this caller or swap the new prompt away.
+                    m_SpeechSynthesizerList[index] = new SpeechSynthesizer();
+                    InitSynth(m_SpeechSynthesizerList[index]);
+                    if (null != handler)
+                    {
+                        m_SpeechSynthesizerList[index].SpeakCompleted += handler;
+                    }
 
                     if (async)
                     {
