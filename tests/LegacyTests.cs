@@ -20,7 +20,7 @@ public class LegacyCollection { }
 [Collection("Legacy")]
 public class LegacyTests
 {
-    static ContactRecord Contact(int id, ContactState state, int x, int y)
+    static ContactRecord Contact(int id, ContactState state, float x, int y)
     {
         return new ContactRecord(id, state, x, y, 0, 0, 10, 10, 0, 90, 10, 10);
     }
@@ -47,6 +47,15 @@ public class LegacyTests
         finally { Environment.CurrentDirectory = previous; }
     }
 
+    // A culture with a decimal comma, as on a table set up in German.
+    static void InGerman(Action action)
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try { action(); }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
+    }
+
     [Fact]
     public void TouchEmulatorRecordsFramesThatSelectionAndStatisticsReadBack()
     {
@@ -62,14 +71,14 @@ public class LegacyTests
         InExecutableFolder(() => Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_SETUP_RECORD));
         Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_UPDATE_RECORD, 1000, Contact(1, ContactState.DOWN, 100, 200), Contact(2, ContactState.DOWN, 300, 400));
         Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_UPDATE_RECORD, 1000, Contact(1, ContactState.MOVE, 110, 200), Contact(2, ContactState.MOVE, 300, 410));
-        Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_UPDATE_RECORD, 1040, Contact(1, ContactState.MOVE, 120, 200));
-        Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_END_RECORD);
+        Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_UPDATE_RECORD, 1040, Contact(1, ContactState.MOVE, 120.5f, 200));
+        InGerman(() => Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_END_RECORD));
 
         string recording = Directory.GetFiles(Path.Combine(root, "Logs")).Single();
         string[] lines = File.ReadAllLines(recording);
         Assert.Equal(new[] { "1000,1,DOWN,100,200,10,10,0,10,10,90,0,0", "1000,2,DOWN,300,400,10,10,0,10,10,90,0,0",
                              "1000,1,MOVE,110,200,10,10,0,10,10,90,0,0", "1000,2,MOVE,300,410,10,10,0,10,10,90,0,0", "",
-                             "1040,1,MOVE,120,200,10,10,0,10,10,90,0,0", "" }, lines.Skip(1));
+                             "1040,1,MOVE,120.5,200,10,10,0,10,10,90,0,0", "" }, lines.Skip(1));
 
         Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_SELECT_FILE_BACKWARD);
         Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_SELECT_FILE_FORWARD);
@@ -83,19 +92,28 @@ public class LegacyTests
         string recent = Directory.GetFiles(Path.Combine(root, "Logs")).Single(f => Path.GetFileName(f) != Path.GetFileName(recording));
         File.SetLastWriteTime(recording, DateTime.Now.AddDays(-8));
         File.SetLastWriteTime(recent, DateTime.Now.AddHours(-1));
+        // A third, over a week old, recorded without touches: only its header.
+        InExecutableFolder(() => Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_SETUP_RECORD));
+        Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_END_RECORD);
+        string empty = Directory.GetFiles(Path.Combine(root, "Logs")).Except(new[] { recording, recent }).Single();
+        File.SetLastWriteTime(empty, DateTime.Now.AddDays(-8));
 
-        InExecutableFolder(() => Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_GENERATE_STATISTICS));
+        InExecutableFolder(() => InGerman(() => Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_GENERATE_STATISTICS)));
 
         // Three frames (two of two contacts, one of one) of two touches over 40 ms: touch 1 lasts
-        // 40 ms, touch 2 the 1 ms between the two frames of its millisecond, 20 ms on average.
+        // 40 ms, touch 2 the 1 ms between the two frames of its millisecond, 20 ms on average;
+        // they move 20 and 10 pixels, 15 on average; 5/3 contacts a frame, mostly 2.
         string stat = Directory.GetFiles(Path.Combine(root, "Stat")).Single(f => Path.GetFileName(f) != "Summary.csv");
         Assert.StartsWith(Path.GetFileName(recording) + "_", Path.GetFileName(stat));
         string[] statLines = File.ReadAllLines(stat);
-        Assert.StartsWith("2,20,", statLines[4]);
-        Assert.EndsWith(",40", statLines[4]);
+        Assert.Equal("2,20,15,90,1.66666666666667,2,40", statLines[4]);
         Assert.Equal(new[] { "Number of Contacts,Frequency", "1,1", "2,2" }, statLines.Skip(6).Take(3));
 
-        // The emulator is idle again: the next selection is carried out.
+        // The emulator is idle again and keeps the selected file: the next playback and selection
+        // are carried out.
+        messages.Clear();
+        Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_PLAYBACK_FILE);
+        Assert.Equal(new[] { "Playing: " + Path.GetFileName(empty), "" }, messages);
         messages.Clear();
         Dispatch(TouchEmulatorEvent.TOUCH_EMULATOR_SELECT_FILE_BACKWARD);
         Assert.StartsWith("Selected: ", messages.Single());

@@ -19,7 +19,7 @@ namespace mivaVel.Legacy
     {
         /// <summary>
         /// Created on first use by the Volume and Mute accessors on Vista and 7, then reused by
-        /// every later call.
+        /// every later call until a full-screen window unloads.
         /// </summary>
         private static EndpointVolume vistaVolume = null;
       
@@ -67,7 +67,7 @@ namespace mivaVel.Legacy
 
         /// <summary>
         /// On Vista and 7, disposes the shared volume object when a window passed to SetFullScreen
-        /// unloads.
+        /// unloads; the next Volume or Mute call creates a new one.
         /// </summary>
         private static void Win_Unloaded(object sender, RoutedEventArgs e)
         {
@@ -81,6 +81,7 @@ namespace mivaVel.Legacy
                     if (null != vistaVolume) vistaVolume.Dispose();
                     break;
             }
+            vistaVolume = null;
         }
 
 
@@ -106,7 +107,7 @@ namespace mivaVel.Legacy
                         break;
 
                     case 10:
-                        if (osVersion.Revision.ToString() == "2222A")
+                        if (osVersion.Build == 2222) // 98SE is 4.10.2222 A
                             osName = "98SE";
                         else
                             osName = "98";
@@ -260,10 +261,9 @@ namespace mivaVel.Legacy
                     int exeIndex = commandLine.IndexOf(".vshost.exe");
                     if (-1 == exeIndex)
                         exeIndex = commandLine.IndexOf(".exe");
-                    // Uses the last backslash anywhere in the command line. If an argument after
-                    // the executable contains a backslash, the length is negative and Substring
-                    // throws ArgumentOutOfRangeException.
-                    int sepIndex = commandLine.LastIndexOf("\\") + 1;
+                    // Uses the last backslash before the executable's extension, so arguments after
+                    // it may hold paths.
+                    int sepIndex = commandLine.LastIndexOf("\\", exeIndex) + 1;
                     string appName = commandLine.Substring(sepIndex, exeIndex - sepIndex);
 
                     // Appended without a separator, so the stored directory must already end with

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -178,6 +179,9 @@ namespace mivaVel.Legacy.Model
         /// </summary>
         public void GenerateStatistics()
         {
+            if (m_CurrentState != TouchEmulatorState.Idle)
+                return; // Recording and playback keep their state and records
+            var selectIndex = m_SelectIndex; // The selection is kept for the next playback
             var durationCollection = new Dictionary<String, Int32>(); // Durations per debug file
             // One entry per debug file, filled in only for files that get processed.
             var stats = new StructActivityStats[m_FileCollection.Count]; // Allocate memory for all stats
@@ -405,7 +409,7 @@ namespace mivaVel.Legacy.Model
                             stream.AppendLine();
                             stream.AppendLine(
                                 "Total Touches,Average Touch Time(ms),Average Distance(pixels),Average Intensity,Average Contact Total,Multitouch Mode,Activity Duration");
-                            stream.AppendLine(statCount + "," + totalTime + "," + totalDistance + "," + totalIntensity + "," + aboveFrecMortage + "," + maxKey + "," + duration);
+                            stream.AppendLine(statCount + "," + totalTime + "," + totalDistance + "," + totalIntensity + "," + aboveFrecMortage.ToString(CultureInfo.InvariantCulture) + "," + maxKey + "," + duration);
                             stream.AppendLine("");
                             stream.AppendLine("Number of Contacts,Frequency");
                             // Writes histogram rows in ascending contact count by taking out the
@@ -443,6 +447,10 @@ namespace mivaVel.Legacy.Model
                                 + Environment.NewLine + "Average Distance(pixels): " + totalDistance
                                 + Environment.NewLine + "Average Intensity: " + totalIntensity);
                         }
+                        else
+                        {
+                            m_CurrentState = TouchEmulatorState.Idle;
+                        }
                     }
                     else
                     {
@@ -461,6 +469,7 @@ namespace mivaVel.Legacy.Model
                     ChangedStateMessageNotify("Error: " + e.Message);
                 }
             }
+            m_SelectIndex = selectIndex;
 
             // The global statistics for all the statistic files
             var summaryStream = new StringBuilder();
@@ -470,7 +479,7 @@ namespace mivaVel.Legacy.Model
             {
                 if (stats != null && stats[j].DurationMs > 0)
                 {
-                    summaryStream.AppendLine(stats[j].AppName + "," + stats[j].DurationMs + "," + stats[j].AverageContacts + "," +
+                    summaryStream.AppendLine(stats[j].AppName + "," + stats[j].DurationMs + "," + stats[j].AverageContacts.ToString(CultureInfo.InvariantCulture) + "," +
                         stats[j].MaxContacts +
                         "," + stats[j].MaxContactFrames + "," + stats[j].OneContactFrames + "," + stats[j].FramesAboveEight + "," +
                         stats[j].FramesBelowEight + "," + stats[j].TotalFrames + "," + stats[j].AverageDistance + "," +
@@ -745,10 +754,14 @@ namespace mivaVel.Legacy.Model
                     {
                         foreach (var record in tdRecords.Value)
                         {
+                            // Numbers in the invariant culture, so a decimal comma never splits a field.
                             var line = tdRecords.Key + "," + record.ID + "," +
-                                ContactStateToString(record.ContactState) + "," + record.X + "," + record.Y + "," + record.Height + "," +
-                                record.Width + "," + record.PCAAngle + "," + record.PCAHeight + "," + record.PCAWidth + "," +
-                                record.Intensity + "," + record.VelocityX + "," + record.VelocityY;
+                                ContactStateToString(record.ContactState) + "," + record.X.ToString(CultureInfo.InvariantCulture) + "," +
+                                record.Y.ToString(CultureInfo.InvariantCulture) + "," + record.Height.ToString(CultureInfo.InvariantCulture) + "," +
+                                record.Width.ToString(CultureInfo.InvariantCulture) + "," + record.PCAAngle.ToString(CultureInfo.InvariantCulture) + "," +
+                                record.PCAHeight.ToString(CultureInfo.InvariantCulture) + "," + record.PCAWidth.ToString(CultureInfo.InvariantCulture) + "," +
+                                record.Intensity.ToString(CultureInfo.InvariantCulture) + "," + record.VelocityX.ToString(CultureInfo.InvariantCulture) + "," +
+                                record.VelocityY.ToString(CultureInfo.InvariantCulture);
                             stream.AppendLine(line);
                         }
                         // The blank line after each frame is the frame marker GetCsvDebugFile
@@ -864,11 +877,11 @@ namespace mivaVel.Legacy.Model
 
                         // Create the contact record
                         var cr = new ContactRecord(int.Parse(lineParts[1]), ContactStateFromString(lineParts[2]),
-                            float.Parse(lineParts[3]), float.Parse(lineParts[4]),
-                            float.Parse(lineParts[11]), float.Parse(lineParts[12]),
-                            float.Parse(lineParts[6]), float.Parse(lineParts[5]),
-                            float.Parse(lineParts[7]), float.Parse(lineParts[10]),
-                            float.Parse(lineParts[9]), float.Parse(lineParts[8]));
+                            float.Parse(lineParts[3], CultureInfo.InvariantCulture), float.Parse(lineParts[4], CultureInfo.InvariantCulture),
+                            float.Parse(lineParts[11], CultureInfo.InvariantCulture), float.Parse(lineParts[12], CultureInfo.InvariantCulture),
+                            float.Parse(lineParts[6], CultureInfo.InvariantCulture), float.Parse(lineParts[5], CultureInfo.InvariantCulture),
+                            float.Parse(lineParts[7], CultureInfo.InvariantCulture), float.Parse(lineParts[10], CultureInfo.InvariantCulture),
+                            float.Parse(lineParts[9], CultureInfo.InvariantCulture), float.Parse(lineParts[8], CultureInfo.InvariantCulture));
 
                         // A repeated ID inside one block of lines starts a new frame. Its tick is
                         // the line's own tick plus a growing step, so repeats on tick 1000 give
@@ -938,6 +951,8 @@ namespace mivaVel.Legacy.Model
                     ChangeStateNotify(m_CurrentState);
                     ChangedStateMessageNotify("");
                     m_StopPlay = false;
+                    m_MultitouchHandler.EmulateContact(new List<ContactRecord>()); // Lift the emulated contacts
+                    return;
                 }
 
                 ++m_PlayBackIndex; // Go to next frame
