@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using mivaVel.Content;
 using mivaVel.ContentConverter;
+using mivaVel.Input;
 using mivaVel.Testing;
 using Xunit;
 
@@ -115,6 +117,46 @@ public class TableTests
         finally
         {
             Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void TouchRecordingHoldsOnlyItsOwnFramesInInvariantNumbers()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "TableTests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+        Directory.CreateDirectory(dir);
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            TouchContactEmulator emulator = new TouchContactEmulator();
+            emulator.StartRecord(dir + "first.csv");
+            TouchContact contact = new TouchContact(null, 3);
+            contact.State = TouchContactState.TouchContactDown;
+            contact.Angle = 1.5;
+            // The input an attached device hands the emulator (a device needs the WPF input framework).
+            typeof(TouchContactEmulator).GetMethod("OnDeviceInput", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(emulator, new object[] { contact });
+            emulator.Stop();
+            Assert.Matches(@"^3,[0-9]+,TouchContactDown,0,0,0,0,0,0,1\.5,0,0,0$", File.ReadAllLines(dir + "first.csv")[1]);
+
+            // A second recording, and one after a stopped playback, hold only their closing Up.
+            emulator.StartRecord(dir + "second.csv");
+            emulator.Stop();
+            emulator.StartPlayback(dir + "first.csv");
+            emulator.Stop();
+            emulator.StartRecord(dir + "third.csv");
+            emulator.Stop();
+            foreach (string file in new[] { "second.csv", "third.csv" })
+            {
+                string[] lines = File.ReadAllLines(dir + file);
+                Assert.Equal(3, lines.Length);
+                Assert.StartsWith("-1,", lines[1]);
+            }
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+            Directory.Delete(dir, true);
         }
     }
 }

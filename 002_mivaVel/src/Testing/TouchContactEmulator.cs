@@ -279,6 +279,7 @@ namespace mivaVel.Testing
                     // delete previous file if any (instead of replacing)
                     if (File.Exists(m_CurrentFile))
                         File.Delete(m_CurrentFile);
+                    m_Frames.Clear();
 
                     // update state
                     m_CurrentState = TouchEmulatorState.Recording;
@@ -313,6 +314,7 @@ namespace mivaVel.Testing
                 case TouchEmulatorState.Playback:
                 case TouchEmulatorState.Select:
                 case TouchEmulatorState.Stats:
+                    m_PlaybackTimer.Stop();
                     m_CurrentState = TouchEmulatorState.Idle;
                     break;
 
@@ -336,17 +338,18 @@ namespace mivaVel.Testing
                     {
                         // The file is written only here, so all frames stay in memory until Stop.
                         // File.CreateText replaces any existing content.
-                        StreamWriter stream = File.CreateText(m_CurrentFile);
-
-                        // write header column
-                        stream.WriteLine("ID,TimeStampTicks,State,Position-X,Position-Y,Velocity-X,Velocity-Y,Size-Width,Size-Height,Angle,Intensity,AxisAlignedSize-Width,AxisAlignedSize-Height");
-
-                        // write out contacts
-                        foreach (TouchContactFrame frame in m_Frames)
+                        using (StreamWriter stream = File.CreateText(m_CurrentFile))
                         {
-                            frame.Serialize(stream);
+                            // write header column
+                            stream.WriteLine("ID,TimeStampTicks,State,Position-X,Position-Y,Velocity-X,Velocity-Y,Size-Width,Size-Height,Angle,Intensity,AxisAlignedSize-Width,AxisAlignedSize-Height");
+
+                            // write out contacts
+                            foreach (TouchContactFrame frame in m_Frames)
+                            {
+                                frame.Serialize(stream);
+                            }
+                            stream.Close();
                         }
-                        stream.Close();
                     }
                     catch (Exception ex)
                     {
@@ -375,6 +378,7 @@ namespace mivaVel.Testing
             if (m_CurrentState == TouchEmulatorState.Idle)
             {
                 m_CurrentFile = filename;
+                m_Frames.Clear();
 
                 try
                 {
@@ -428,7 +432,7 @@ namespace mivaVel.Testing
         /// </summary>
         private void OnPlaybackTick(object sender, EventArgs e)
         {
-            // Stop only changes the state; the timer is halted here on its next tick.
+            // Stop halts the timer itself; a tick already queued ends here.
             if(this.m_CurrentState != TouchEmulatorState.Playback)
             {
                 m_PlaybackTimer.Stop();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using System.Globalization;
 using System.IO;
 using mivaVel.Input;
 using System.Windows.Controls;
@@ -57,12 +58,12 @@ namespace mivaVel.Testing
                 contact.TimeStampTicks = Int64.Parse(lineValues[1]);
                 // Case-insensitive, so it accepts the name written by State.ToString().
                 contact.State = (TouchContactState) Enum.Parse(typeof(TouchContactState), lineValues[2], true);
-                contact.Position = new Point(Double.Parse(lineValues[3]), Double.Parse(lineValues[4]));
-                contact.Velocity = new Point(Double.Parse(lineValues[5]), Double.Parse(lineValues[6]));
-                contact.Size = new Size(Double.Parse(lineValues[7]), Double.Parse(lineValues[8]));
-                contact.Angle = Double.Parse(lineValues[9]);
-                contact.Intensity = Double.Parse(lineValues[10]);
-                contact.AxisAlignedSize = new Size(Double.Parse(lineValues[11]), Double.Parse(lineValues[12]));
+                contact.Position = new Point(Double.Parse(lineValues[3], CultureInfo.InvariantCulture), Double.Parse(lineValues[4], CultureInfo.InvariantCulture));
+                contact.Velocity = new Point(Double.Parse(lineValues[5], CultureInfo.InvariantCulture), Double.Parse(lineValues[6], CultureInfo.InvariantCulture));
+                contact.Size = new Size(Double.Parse(lineValues[7], CultureInfo.InvariantCulture), Double.Parse(lineValues[8], CultureInfo.InvariantCulture));
+                contact.Angle = Double.Parse(lineValues[9], CultureInfo.InvariantCulture);
+                contact.Intensity = Double.Parse(lineValues[10], CultureInfo.InvariantCulture);
+                contact.AxisAlignedSize = new Size(Double.Parse(lineValues[11], CultureInfo.InvariantCulture), Double.Parse(lineValues[12], CultureInfo.InvariantCulture));
 
                 m_Contacts.Add(contact);
                 m_Time = contact.TimeStampTicks;
@@ -71,8 +72,7 @@ namespace mivaVel.Testing
 
         /// <summary>
         /// Field order has to match the indices read by the constructor. Numbers are written and
-        /// read with the current culture, so a file must be read under the same culture settings it
-        /// was written with.
+        /// read in the invariant culture, so a decimal comma never splits a field.
         /// </summary>
         public void Serialize(StreamWriter writer)
         {
@@ -83,16 +83,16 @@ namespace mivaVel.Testing
                 line += contact.ID.ToString() + DELIMITER;
                 line += contact.TimeStampTicks.ToString() + DELIMITER;
                 line += contact.State.ToString() + DELIMITER;
-                line += contact.Position.X.ToString() + DELIMITER;
-                line += contact.Position.Y.ToString() + DELIMITER;
-                line += contact.Velocity.X.ToString() + DELIMITER;
-                line += contact.Velocity.Y.ToString() + DELIMITER;
-                line += contact.Size.Width.ToString() + DELIMITER;
-                line += contact.Size.Height.ToString() + DELIMITER;
-                line += contact.Angle.ToString() + DELIMITER;
-                line += contact.Intensity.ToString() + DELIMITER;
-                line += contact.AxisAlignedSize.Width.ToString() + DELIMITER;
-                line += contact.AxisAlignedSize.Height.ToString();
+                line += contact.Position.X.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.Position.Y.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.Velocity.X.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.Velocity.Y.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.Size.Width.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.Size.Height.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.Angle.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.Intensity.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.AxisAlignedSize.Width.ToString(CultureInfo.InvariantCulture) + DELIMITER;
+                line += contact.AxisAlignedSize.Height.ToString(CultureInfo.InvariantCulture);
                 writer.WriteLine(line);
             }
             // Blank line that ends the block for the reading constructor.
