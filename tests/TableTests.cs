@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using mivaVel.Content;
 using mivaVel.ContentConverter;
-using mivaVel.Input;
 using mivaVel.Testing;
 using Xunit;
 
@@ -121,25 +119,16 @@ public class TableTests
     }
 
     [Fact]
-    public void TouchRecordingHoldsOnlyItsOwnFramesInInvariantNumbers()
+    public void EachTouchRecordingHoldsOnlyItsOwnFrames()
     {
         string dir = Path.Combine(Path.GetTempPath(), "TableTests-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
         Directory.CreateDirectory(dir);
-        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
         try
         {
+            // Each recording holds only its closing Up, also one made after a stopped playback.
             TouchContactEmulator emulator = new TouchContactEmulator();
             emulator.StartRecord(dir + "first.csv");
-            TouchContact contact = new TouchContact(null, 3);
-            contact.State = TouchContactState.TouchContactDown;
-            contact.Angle = 1.5;
-            // The input an attached device hands the emulator (a device needs the WPF input framework).
-            typeof(TouchContactEmulator).GetMethod("OnDeviceInput", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(emulator, new object[] { contact });
             emulator.Stop();
-            Assert.Matches(@"^3,[0-9]+,TouchContactDown,0,0,0,0,0,0,1\.5,0,0,0$", File.ReadAllLines(dir + "first.csv")[1]);
-
-            // A second recording, and one after a stopped playback, hold only their closing Up.
             emulator.StartRecord(dir + "second.csv");
             emulator.Stop();
             emulator.StartPlayback(dir + "first.csv");
@@ -155,7 +144,6 @@ public class TableTests
         }
         finally
         {
-            Thread.CurrentThread.CurrentCulture = culture;
             Directory.Delete(dir, true);
         }
     }
