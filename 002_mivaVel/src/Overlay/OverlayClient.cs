@@ -594,10 +594,12 @@ namespace mivaVel.Overlay
                         // One read may hold several packets, which the regex below separates. 1024
                         // bytes is 512 UTF-16 characters.
                         int length = stream.Read(buffer, 0, buffer.Length);
-                        // Zero bytes means the overlay closed the connection. Closing this end
-                        // clears Connected, so the catch below runs the pending callbacks.
+                        // Zero bytes means the overlay closed the connection. Shutting down and
+                        // closing this end clears Connected, so the catch below runs the pending
+                        // callbacks.
                         if (length == 0)
                         {
+                            overlayClient.Client.Shutdown(SocketShutdown.Both);
                             overlayClient.Close();
                             throw new IOException("The overlay closed the connection.");
                         }
