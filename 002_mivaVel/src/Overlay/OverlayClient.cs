@@ -302,6 +302,10 @@ namespace mivaVel.Overlay
         {
             try
             {
+                // A client whose read or write failed is closed before it is replaced, so its
+                // socket is released.
+                if (overlayClient != null)
+                    overlayClient.Close();
                 overlayClient = new TcpClient(HOST, overlayServerPort);
             }
             catch (Exception e)
