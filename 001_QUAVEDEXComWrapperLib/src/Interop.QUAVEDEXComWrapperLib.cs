@@ -107,15 +107,6 @@ namespace QUAVEDEXComWrapperLib {
         SBCSDK_CONTACT_UP = 3,
         
         SBCSDK_CONTACT_HOVER = 4,
-        
-        DOWN = SBCSDK_CONTACT_DOWN,
-        
-        MOVE = SBCSDK_CONTACT_MOVE,
-        
-        /// <summary>
-        /// A lifted contact: handlers do not pass it on and record it as up.
-        /// </summary>
-        IGNORED = SBCSDK_CONTACT_UP,
     }
     
     /// <summary>

@@ -117,7 +117,7 @@ namespace mivaVel.Input
         }
 
         /// <summary>
-        /// A frame lists every contact still on the board. A contact reported IGNORED, or missing
+        /// A frame lists every contact still on the board. A contact reported UP, or missing
         /// from the frame, has been lifted.
         /// </summary>
         private void Board_MultiPointContact(int iCount)
@@ -133,7 +133,7 @@ namespace mivaVel.Input
                 int tick, type;
                 float x, y, dx, dy, w, h, orientation, intensity, pw, ph;
                 m_board.QUAVEDEXGetContactData(index, out tid, out state, out tick, out type, out x, out y, out dx, out dy, out w, out h, out orientation, out intensity, out pw, out ph);
-                if (state == _SBCSDK_CONTACT_STATE.IGNORED)
+                if (state == _SBCSDK_CONTACT_STATE.SBCSDK_CONTACT_UP)
                 {
                     continue;
                 }

@@ -1159,22 +1159,22 @@ namespace mivaVel.Legacy
                 }
 
 
-                // IGNORED contacts are not passed on but are recorded as UP. Each one leaves a
+                // Lifted (UP) contacts are not passed on but are recorded as UP. Each one leaves a
                 // null entry at the end of contacts.
                 for (int lcv = 0; lcv < iCount; lcv++)
                 {
                     Quavedex.QUAVEDEXGetContactData(lcv, out tid, out state, out tick, out type, out x, out y, out DX, out DY, out W, out H, out O_, out I, out PW, out PH);
-                    if (state != _SBCSDK_CONTACT_STATE.IGNORED)
+                    if (state != _SBCSDK_CONTACT_STATE.SBCSDK_CONTACT_UP)
                     {
                         ProcessContact(contacts, contactIndex, tid, tick, (int)x, (int)y, (int)W, (int)H, (int)PW, (int)PH, (int)DX, (int)DY, (int)I, type, (int)O_);
                         ++contactIndex;
                         if (m_fTouchDebugging)
                         {
-                            if (state == _SBCSDK_CONTACT_STATE.DOWN)
+                            if (state == _SBCSDK_CONTACT_STATE.SBCSDK_CONTACT_DOWN)
                             {
                                 tev.ContactRecords.Add(new ContactRecord(tid, ContactState.DOWN, x, y, DX, DY, W, H, O_, I, PW, PH));
                             }
-                            else if (state == _SBCSDK_CONTACT_STATE.MOVE)
+                            else if (state == _SBCSDK_CONTACT_STATE.SBCSDK_CONTACT_MOVE)
                             {
                                 tev.ContactRecords.Add(new ContactRecord(tid, ContactState.MOVE, x, y, DX, DY, W, H, O_, I, PW, PH));
                             }
