@@ -64,7 +64,7 @@ namespace mivaVel.Input
         TableTouchDevice m_tableTouchDevice = null;
         MouseTouchDevice m_mouseTouchDevice = null;
         EmulateTouchDevice m_emulateTouchDevice = null;
-        TouchDeviceBase mMouseInput = null;
+        TouchDeviceBase m_multiMouseDevice = null;
         Control m_rootControl = null;
         Boolean m_bIsTouchEnabled = true;
         Boolean m_bIsMouseTouchEmulationEnabled = true;
@@ -124,9 +124,9 @@ namespace mivaVel.Input
                 {
                     // Turning emulation off disables both mouse devices. Turning it on does not
                     // re-enable them here; the IsMultiMouseEnabled setter does that.
-                    if (null != mMouseInput)
+                    if (null != m_multiMouseDevice)
                     {
-                        mMouseInput.IsEnabled = false;
+                        m_multiMouseDevice.IsEnabled = false;
                     }
                     if (null != m_mouseTouchDevice)
                     {
@@ -153,12 +153,12 @@ namespace mivaVel.Input
                         // Window.
                         if (null != window && WindowState.Maximized == window.WindowState)
                         {
-                            if (null != mMouseInput)
+                            if (null != m_multiMouseDevice)
                             {
-                                mMouseInput.IsEnabled = true;
+                                m_multiMouseDevice.IsEnabled = true;
                                 // The single-mouse device is turned off only if the multi-mouse
                                 // device takes more than one contact.
-                                if (m_mouseTouchDevice != null && mMouseInput.MaxTouchCount > 1)
+                                if (m_mouseTouchDevice != null && m_multiMouseDevice.MaxTouchCount > 1)
                                 {
                                     m_mouseTouchDevice.IsEnabled = false;
                                 }
@@ -167,9 +167,9 @@ namespace mivaVel.Input
                     }
                     else
                     {
-                        if (null != mMouseInput)
+                        if (null != m_multiMouseDevice)
                         {
-                            mMouseInput.IsEnabled = false;
+                            m_multiMouseDevice.IsEnabled = false;
                         }
                         if (null != m_mouseTouchDevice)
                         {
@@ -186,10 +186,10 @@ namespace mivaVel.Input
 
         public override Boolean OrientMultiMouseAroundTable
         {
-            // Needs a multi-mouse device; mMouseInput stays null when multiMouse is None or before
+            // Needs a multi-mouse device; m_multiMouseDevice stays null when multiMouse is None or before
             // the root loads.
-            get { return mMouseInput.RotateCursors; }
-            set { mMouseInput.RotateCursors = value; }
+            get { return m_multiMouseDevice.RotateCursors; }
+            set { m_multiMouseDevice.RotateCursors = value; }
         }
 
         public override void InitializeTouchDevices(Control rootControl)
@@ -224,7 +224,7 @@ namespace mivaVel.Input
                 TableManager.TestManager.AttachTouchDevice(m_tableTouchDevice);
                 CreateMultiMouseDevice(window);
                 // The single-mouse device exists only when no multi-mouse device was created.
-                if (null == mMouseInput)
+                if (null == m_multiMouseDevice)
                 {
                     m_mouseTouchDevice = new MouseTouchDevice(this);
                     m_touchDevices.Add(m_mouseTouchDevice);
@@ -274,22 +274,22 @@ namespace mivaVel.Input
 
         private void CreateMultiMouseDevice(Window window)
         {
-            // Undefined and None fall through and leave mMouseInput null.
+            // Undefined and None fall through and leave m_multiMouseDevice null.
             switch (multiMouse)
             {
                 case PreferredMultiMouse.Emulate:
-                    mMouseInput = new MultiMouseEmulateDevice(this);
+                    m_multiMouseDevice = new MultiMouseEmulateDevice(this);
                     break;
                 case PreferredMultiMouse.MultiMouse:
-                    mMouseInput = new MultiMouseTouchDevice(this);
+                    m_multiMouseDevice = new MultiMouseTouchDevice(this);
                     break;
                 case PreferredMultiMouse.SDG:
-                    mMouseInput = new SDGTouchDevice(this);
+                    m_multiMouseDevice = new SDGTouchDevice(this);
                     break;
             }
-            if (null != mMouseInput)
+            if (null != m_multiMouseDevice)
             {
-                m_touchDevices.Add(mMouseInput);
+                m_touchDevices.Add(m_multiMouseDevice);
             }
         }
 
