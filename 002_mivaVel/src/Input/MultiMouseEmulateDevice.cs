@@ -58,7 +58,7 @@ namespace mivaVel.Input
             }
         }
 
-        TransformMode mouseMode, mTranslateOneMode, mTranslateAllMode, mIdleMode, mRotateMode, mTemporaryContact;
+        TransformMode mouseMode, mTranslateOneMode, mTranslateAllMode, mIdleMode, mRotateMode, mTemporaryContactMode;
 
         public MultiMouseEmulateDevice(InputFrameworkBase framework)
             : base(framework)
@@ -85,9 +85,9 @@ namespace mivaVel.Input
             mRotateMode = new TransformMode();
             mRotateMode.Move += new TransformMode.OnMoveHandler(mRotateMode_Move);
 
-            mTemporaryContact = new TransformMode();
-            mTemporaryContact.Move += new TransformMode.OnMoveHandler(mTemporaryContactMode_Move);
-            mTemporaryContact.MouseUp += new TransformMode.OnMouseUpHandler(mTemporaryContact_MouseUp);
+            mTemporaryContactMode = new TransformMode();
+            mTemporaryContactMode.Move += new TransformMode.OnMoveHandler(mTemporaryContactMode_Move);
+            mTemporaryContactMode.MouseUp += new TransformMode.OnMouseUpHandler(mTemporaryContactMode_MouseUp);
 
             mouseMode = mIdleMode;
 
@@ -96,7 +96,7 @@ namespace mivaVel.Input
             center = new Point();
         }
 
-        void mTemporaryContact_MouseUp(object sender, Point position)
+        void mTemporaryContactMode_MouseUp(object sender, Point position)
         {
             if (null != mouseMode.Contact)
             {
@@ -290,7 +290,7 @@ namespace mivaVel.Input
                 {
                     // A left press on empty space creates a contact that lives only until the
                     // button is released.
-                    mouseMode = mTemporaryContact;
+                    mouseMode = mTemporaryContactMode;
                     contact = AddNewContact(mousePos);
                 }
             }
