@@ -149,19 +149,18 @@ namespace mivaVel.Input
             // never gets a zero length.
             if (fLength >= 1)
             {
-                double angle = offset.X / fLength;
-                double angle2 = Math.Acos(angle);
+                double angle = Math.Acos(offset.X / fLength);
                 // Acos only returns 0 to π, so offsets with negative Y are mirrored to π to 2π to
                 // cover the full circle.
                 if (offset.Y < 0)
                 {
-                    angle2 = 2 * Math.PI - angle2;
+                    angle = 2 * Math.PI - angle;
                 }
-                angle2 += Math.PI * delta.X / 180.0;
+                angle += Math.PI * delta.X / 180.0;
 
                 Point newOffset = new Point();
-                newOffset.X = Math.Cos(angle2) * fLength;
-                newOffset.Y = Math.Sin(angle2) * fLength;
+                newOffset.X = Math.Cos(angle) * fLength;
+                newOffset.Y = Math.Sin(angle) * fLength;
 
                 newOffset.Offset(center.X, center.Y);
                 contact.Position = newOffset;
