@@ -208,14 +208,14 @@ namespace mivaVel.Input
                 // Scale factor per wheel event. One standard notch (Delta 120) gives 1.01^2 =
                 // 1.0201, about 2% larger; a negative Delta shrinks. Contacts scale about the
                 // center, so the center itself stays put.
-                double h = Math.Pow(1.01, (double)(e.Delta / 60.0));
+                double scale = Math.Pow(1.01, e.Delta / 60.0);
                 foreach (TouchContact contact in mTouchContacts)
                 {
                     Point offset = contact.Position;
                     offset.X -= center.X;
                     offset.Y -= center.Y;
-                    offset.X *= h;
-                    offset.Y *= h;
+                    offset.X *= scale;
+                    offset.Y *= scale;
                     Point newOffset = center;
                     newOffset.Offset(offset.X, offset.Y);
 
