@@ -266,11 +266,11 @@ namespace mivaVel.Input
                 m_ActiveMice.Sort();
 
                 // make sure we relabel all of them, since going from 2 cursors to three, we need to resort
-                foreach (var i in m_ActiveMice)
+                foreach (var mouseId in m_ActiveMice)
                 {
                     // Three mice with IDs 1, 4, 7 get 240, 120 and 0 degrees. The division is
                     // integer, so seven mice get 51-degree steps that leave a 54-degree gap.
-                    m_sdg.Mice[i].DegreeRotation = (activeMouseCount - 1 - counter) * (360 / activeMouseCount);
+                    m_sdg.Mice[mouseId].DegreeRotation = (activeMouseCount - 1 - counter) * (360 / activeMouseCount);
                     counter++;
                 }
             }
