@@ -118,7 +118,7 @@ namespace mivaVel.Input.RawInput
         /// <param name="hWnd">HWND of the window to register.</param>
         private void RegisterRawInput(IntPtr hWnd)
         {
-            RawInputDevice[] deviceType = new RawInputDevice[]
+            RawInputDevice[] devices = new RawInputDevice[]
             {
                 new RawInputDevice()
                 {
@@ -133,7 +133,7 @@ namespace mivaVel.Input.RawInput
 
             // RegisterInput takes the structure size from the first element, so the array must not
             // be empty.
-            Device.RegisterInput(deviceType);
+            Device.RegisterInput(devices);
         }
 
         /// <summary>
