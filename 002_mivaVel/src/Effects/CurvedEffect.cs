@@ -21,9 +21,7 @@ namespace mivaVel.Effects
 
             try
             {
-                m_shader = new PixelShader();
-                Uri uri = new Uri("/mivaVel;component/Resources/Shaders/Curver.ps", UriKind.Relative);
-                m_shader.UriSource = uri;
+                m_shader.UriSource = new Uri("/mivaVel;component/Resources/Shaders/Curver.ps", UriKind.Relative);
             }
             catch (Exception)
             {
