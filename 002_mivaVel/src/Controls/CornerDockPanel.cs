@@ -193,12 +193,12 @@ namespace mivaVel.Controls {
 			// transform.
 			Storyboard.SetTargetProperty(translateXAnimation, new PropertyPath("(UIElement.RenderTransform).Children[1].X"));
 			Storyboard.SetTargetProperty(translateYAnimation, new PropertyPath("(UIElement.RenderTransform).Children[1].Y"));
-			Storyboard openStoryboard = new Storyboard();
-			openStoryboard.Children.Add(translateXAnimation);
-			openStoryboard.Children.Add(translateYAnimation);
+			Storyboard closeStoryboard = new Storyboard();
+			closeStoryboard.Children.Add(translateXAnimation);
+			closeStoryboard.Children.Add(translateYAnimation);
 			// The second leg runs only once the first has finished, so a corner change takes two
 			// durations in all (1000 ms).
-			openStoryboard.Completed += delegate {
+			closeStoryboard.Completed += delegate {
 				ArrangeElement(element, newDock, CornerDockState.CornerDockOpen);
 				panelSize = (Size)(element.GetValue(PanelSizeProperty));
 				desiredSize = element.DesiredSize;
@@ -252,13 +252,13 @@ namespace mivaVel.Controls {
 				Storyboard.SetTarget(translateYAnimation, element);
 				Storyboard.SetTargetProperty(translateXAnimation, new PropertyPath("(UIElement.RenderTransform).Children[1].X"));
 				Storyboard.SetTargetProperty(translateYAnimation, new PropertyPath("(UIElement.RenderTransform).Children[1].Y"));
-				Storyboard closeStoryboard = new Storyboard();
-				closeStoryboard.Children.Add(translateXAnimation);
-				closeStoryboard.Children.Add(translateYAnimation);
-				closeStoryboard.Begin();
+				Storyboard openStoryboard = new Storyboard();
+				openStoryboard.Children.Add(translateXAnimation);
+				openStoryboard.Children.Add(translateYAnimation);
+				openStoryboard.Begin();
 				element.SetValue(CornerDockStateProperty, CornerDockState.CornerDockOpen);
 			};
-			openStoryboard.Begin();
+			closeStoryboard.Begin();
 			// This stores Closed while the first leg runs, and the completion handler stores Open
 			// again. Meanwhile SetCornerDock has already stored the new corner, so during the
 			// first leg a layout pass sees the new corner with the Closed state.
