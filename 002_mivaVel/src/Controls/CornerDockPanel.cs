@@ -135,7 +135,6 @@ namespace mivaVel.Controls {
 		private static void AnimateCornerDockChange(UIElement element, CornerDock oldDock, CornerDock newDock) {
 			// close
 			ArrangeElement(element, oldDock, CornerDockState.CornerDockClosed);
-			Size panelSize = (Size)(element.GetValue(PanelSizeProperty));
 			Size desiredSize = element.DesiredSize;
 			TranslateTransform oldOffset = (TranslateTransform)(element.GetValue(TranslateOffsetProperty));
 			TranslateTransform relativeOffset = new TranslateTransform();
@@ -200,7 +199,6 @@ namespace mivaVel.Controls {
 			// durations in all (1000 ms).
 			closeStoryboard.Completed += delegate {
 				ArrangeElement(element, newDock, CornerDockState.CornerDockOpen);
-				panelSize = (Size)(element.GetValue(PanelSizeProperty));
 				desiredSize = element.DesiredSize;
 				TranslateTransform currentOffset = (TranslateTransform)(element.GetValue(TranslateOffsetProperty));
 				relativeOffset = new TranslateTransform();
@@ -268,7 +266,6 @@ namespace mivaVel.Controls {
 		private static void AnimateCornerDockOpen(UIElement element, CornerDock dock) {
 			// Same order as the close animation: place first, then put the offset group on top.
 			ArrangeElement(element, dock, CornerDockState.CornerDockOpen);
-			Size panelSize = (Size)(element.GetValue(PanelSizeProperty));
 			Size desiredSize = element.DesiredSize;
 			TranslateTransform currentOffset = (TranslateTransform)(element.GetValue(TranslateOffsetProperty));
 			TranslateTransform relativeOffset = new TranslateTransform();
@@ -324,7 +321,6 @@ namespace mivaVel.Controls {
 
 		private static void AnimateCornerDockClose(UIElement element, CornerDock dock) {
 			ArrangeElement(element, dock, CornerDockState.CornerDockClosed);
-			Size panelSize = (Size)(element.GetValue(PanelSizeProperty));
 			Size desiredSize = element.DesiredSize;
 			TranslateTransform oldOffset = (TranslateTransform)(element.GetValue(TranslateOffsetProperty));
 			TranslateTransform relativeOffset = new TranslateTransform();
