@@ -74,9 +74,9 @@ namespace mivaVel.Controls
             // An alpha of 1 is invisible, but the background is non-null, so the canvas still
             // takes hit tests; a null background would let touches through.
             m_Canvas.Background = new SolidColorBrush(Color.FromArgb(0x01, 0x0, 0x0, 0x0));
-            TouchInputManager.AddTouchContactDownHandler(m_Canvas, new TouchContactEventHandler(TouchButton_TouchContactDown));
-            TouchInputManager.AddTouchContactUpHandler(m_Canvas, new TouchContactEventHandler(TouchButton_TouchContactUp));
-            TouchInputManager.AddTouchContactMoveHandler(m_Canvas, new TouchContactEventHandler(TouchButton_TouchContactMove));
+            TouchInputManager.AddTouchContactDownHandler(m_Canvas, new TouchContactEventHandler(Canvas_TouchContactDown));
+            TouchInputManager.AddTouchContactUpHandler(m_Canvas, new TouchContactEventHandler(Canvas_TouchContactUp));
+            TouchInputManager.AddTouchContactMoveHandler(m_Canvas, new TouchContactEventHandler(Canvas_TouchContactMove));
 
             this.Loaded += new RoutedEventHandler(TouchRichTextBoxWrapper_Loaded);
         }
@@ -93,7 +93,7 @@ namespace mivaVel.Controls
 
         #region Touch Event Handlers
 
-        private void TouchButton_TouchContactDown(object sender, TouchContactEventArgs e)
+        private void Canvas_TouchContactDown(object sender, TouchContactEventArgs e)
         {
             // (0,0) marks "no contact tracked", so only the first contact is captured, and a touch
             // exactly at the origin is never tracked.
@@ -104,7 +104,7 @@ namespace mivaVel.Controls
             }
         }
 
-        private void TouchButton_TouchContactUp(object sender, TouchContactEventArgs e)
+        private void Canvas_TouchContactUp(object sender, TouchContactEventArgs e)
         {
             if (e.TouchContact.CapturedElement == m_Canvas)
             {
@@ -113,7 +113,7 @@ namespace mivaVel.Controls
             }
         }
 
-        private void TouchButton_TouchContactMove(object sender, TouchContactEventArgs e)
+        private void Canvas_TouchContactMove(object sender, TouchContactEventArgs e)
         {
             if (e.TouchContact.CapturedElement == m_Canvas)
             {
