@@ -389,9 +389,7 @@ namespace mivaVel.Controls
             // Empty text skips rendering and clears the label.
             if (m_text != string.Empty)
             {
-                BitmapSource label = m_curve.RenderCurvedText(m_text);
-
-                m_label.Source = label;
+                m_label.Source = m_curve.RenderCurvedText(m_text);
             }
             else
                 m_label.Source = null;

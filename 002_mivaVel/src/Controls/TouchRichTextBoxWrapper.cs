@@ -131,12 +131,10 @@ namespace mivaVel.Controls
                     }
                     // Damps scrolling. Example: a 30 px drag scrolls by 20.
                     difference /= 1.5;
-                    double new_position = this.RichTextBox.VerticalOffset + difference;
-                    this.RichTextBox.ScrollToVerticalOffset(new_position);
+                    this.RichTextBox.ScrollToVerticalOffset(this.RichTextBox.VerticalOffset + difference);
                     // Only Y is updated, so each move scrolls by the step since the last move, not
                     // since the first touch.
-                    Point newTouchPoint = new Point(this.TouchPoint.X, currentY);
-                    this.TouchPoint = newTouchPoint;
+                    this.TouchPoint = new Point(this.TouchPoint.X, currentY);
                 }
             }
         }
