@@ -26,7 +26,7 @@ namespace mivaVel.Controls
         /// <summary>
         /// Event for click
         /// </summary>
-        private ClickHandler dc;
+        private ClickHandler clickHandler;
         private System.Windows.Shapes.Rectangle pressedShape;
         private static System.Windows.Media.Brush pressedBrush;
         #endregion
@@ -34,8 +34,8 @@ namespace mivaVel.Controls
         #region public event declarations
         public event ClickHandler Click
         {
-            add { dc += value; }
-            remove { dc -= value; }
+            add { clickHandler += value; }
+            remove { clickHandler -= value; }
         }
         #endregion
 
@@ -107,7 +107,7 @@ namespace mivaVel.Controls
         protected void OnClick()
         {
             // With no subscribers nothing is raised.
-            if (dc != null) dc(this, new EventArgs());
+            if (clickHandler != null) clickHandler(this, new EventArgs());
         }
 
         #region private methods
