@@ -137,30 +137,30 @@ namespace mivaVel.Controls
             //compute our shadow..
             m_shadowSize = 12;
 
-            DropShadowEffect ef = new DropShadowEffect();
+            DropShadowEffect shadowEffect = new DropShadowEffect();
             // A depth of zero keeps the shadow centred as a halo around the glyphs instead of
             // offset to one side.
-            ef.Direction = 0;
-            ef.ShadowDepth = 0;
-            ef.BlurRadius = m_shadowSize;
-            ef.Color = m_shadowColor;
-            ef.Opacity = 0.99;
+            shadowEffect.Direction = 0;
+            shadowEffect.ShadowDepth = 0;
+            shadowEffect.BlurRadius = m_shadowSize;
+            shadowEffect.Color = m_shadowColor;
+            shadowEffect.Opacity = 0.99;
 
             //our images..
-            Image t = new Image
+            Image topImage = new Image
             {
                 Width = m_width,
                 Height = m_height,
                 Source = sourceBmpCurved,
-                Effect = ef
+                Effect = shadowEffect
             };
 
-            Image b = new Image
+            Image bottomImage = new Image
             {
                 Width = m_width,
                 Height = m_height,
                 Source = sourceBmpCurved,
-                Effect = ef,
+                Effect = shadowEffect,
                 RenderTransform = rotate                
             };
 
@@ -176,11 +176,11 @@ namespace mivaVel.Controls
             topRow.Height = GridLength.Auto;
             bottomRow.Height = GridLength.Auto;
 
-            dualDisplayGrid.Children.Add(t);
-            dualDisplayGrid.Children.Add(b);
+            dualDisplayGrid.Children.Add(topImage);
+            dualDisplayGrid.Children.Add(bottomImage);
 
-            Grid.SetColumn(t, 0);
-            Grid.SetColumn(b, 1);
+            Grid.SetColumn(topImage, 0);
+            Grid.SetColumn(bottomImage, 1);
 
             dualDisplayGrid.RowDefinitions.Add(topRow);
             dualDisplayGrid.RowDefinitions.Add(bottomRow);
