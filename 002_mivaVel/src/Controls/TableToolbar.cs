@@ -108,7 +108,7 @@ namespace mivaVel.Controls
             TouchInputManager.AddTouchContactUpHandler(m_fullScreenButton, new TouchContactEventHandler(FullScreenButton_TouchContactUp));
             // The icon follows TableManager's full-screen state, so a change made anywhere, not
             // only by this button, updates it.
-            TableManager.FullScreenChanged += new EventHandler(Content_FullScreenChanged);
+            TableManager.FullScreenChanged += new EventHandler(TableManager_FullScreenChanged);
 
             // add all elements to visual tree
             m_toolbar.Children.Add(m_previousButton);
@@ -313,7 +313,7 @@ namespace mivaVel.Controls
         {
             if (m_fullScreenButton == e.TouchContact.CapturedElement)
             {
-                // This only toggles the state. The icon changes in Content_FullScreenChanged, not
+                // This only toggles the state. The icon changes in TableManager_FullScreenChanged, not
                 // here.
                 TableManager.IsFullScreen = !TableManager.IsFullScreen;
             }
@@ -325,7 +325,7 @@ namespace mivaVel.Controls
         /// </summary>
         /// <param name="sender">The sender of the event.</param>
         /// <param name="e">The event arguments.</param>
-        void Content_FullScreenChanged(object sender, EventArgs e)
+        void TableManager_FullScreenChanged(object sender, EventArgs e)
         {
             // The button shows the mode a tap would switch to: the normal-screen icon while in
             // full screen, the full-screen icon otherwise.
