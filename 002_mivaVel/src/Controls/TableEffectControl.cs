@@ -445,13 +445,13 @@ namespace mivaVel.Controls
                                 m_effectPanel.Background = effect.Background;
 
                             // Set a timer
-                            DispatcherTimer soundLoadingTimer = new DispatcherTimer();
+                            DispatcherTimer speechDelayTimer = new DispatcherTimer();
                             // Speech starts after a 1-second delay. If the handler is disabled,
                             // the reading delay below is used instead.
-                            soundLoadingTimer.Interval = TimeSpan.FromMilliseconds(1000);
-                            soundLoadingTimer.Tick += delegate(object sender, EventArgs e)
+                            speechDelayTimer.Interval = TimeSpan.FromMilliseconds(1000);
+                            speechDelayTimer.Tick += delegate(object sender, EventArgs e)
                             {
-                                soundLoadingTimer.Stop();
+                                speechDelayTimer.Stop();
                                 // Skips speaking if another path has already started a fade.
                                 if (!m_bIsPlayingEffect)
                                 {
@@ -468,7 +468,7 @@ namespace mivaVel.Controls
                                     }
                                  }
                             };
-                            soundLoadingTimer.Start();
+                            speechDelayTimer.Start();
 
                             // Done...
                             return;
