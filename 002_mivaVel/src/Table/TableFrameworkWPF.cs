@@ -218,14 +218,14 @@ namespace mivaVel.Table
             return result;
         }
 
-        bool CanOpenFile(String result)
+        bool CanOpenFile(String path)
         {
             try
             {
                 // Opened for reading only, so a read-only file counts as found. One opened
                 // elsewhere for writing counts as unopenable, and the probe moves on to the next
                 // path.
-                new FileStream(result, FileMode.Open, FileAccess.Read).Close();
+                new FileStream(path, FileMode.Open, FileAccess.Read).Close();
                 return true;
             }
             catch (Exception)
