@@ -51,8 +51,7 @@ namespace mivaVel.Table
                     // When CheckMouse is executed it checks for a mouse existing. Because the mouse still exists it is not
                     // removed. Then without this thread call the update is not pass to the window. Only when the user
                     // plugs in a mouse then is the hotplug called at all.
-                    Action asyncNewThread = new Action(CheckMouse);
-                    asyncNewThread.BeginInvoke(null, null);
+                    new Action(CheckMouse).BeginInvoke(null, null);
                 }
             }
             // The message is never marked handled, so other listeners still see it.
