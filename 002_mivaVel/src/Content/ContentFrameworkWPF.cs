@@ -60,19 +60,19 @@ namespace mivaVel.Content
                         BitmapImage bi = null;
                         using (var bitmap = new System.Drawing.Bitmap(sFileName))
                         {
-                            using (var resized = new System.Drawing.Bitmap(bitmap, bitmap.Width, bitmap.Height))
+                            using (var copy = new System.Drawing.Bitmap(bitmap, bitmap.Width, bitmap.Height))
                             {
-                                bi = BitmapToBitmapImage(resized);
+                                bi = BitmapToBitmapImage(copy);
                             }
                         }
                         OnLoaded(new ContentEventArgs(bi, fileName, null, false));
                         return true;
                     }
-                    catch (Exception ffe) when (ffe is FileFormatException || ffe is ArgumentException)
+                    catch (Exception ex) when (ex is FileFormatException || ex is ArgumentException)
                     {
-                        Debug.WriteLine(ffe.Message);
+                        Debug.WriteLine(ex.Message);
                         Debug.WriteLine(fileName);
-                        OnLoaded(new ContentEventArgs(null, fileName, ffe, false));
+                        OnLoaded(new ContentEventArgs(null, fileName, ex, false));
                         return false;
                     }
                 }
