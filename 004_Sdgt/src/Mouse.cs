@@ -132,12 +132,12 @@ namespace Sdgt
             // calling X. With no RelativeTo, absolute and relative are the same.
             set
             {
-                int value2 = value;
+                int newValue = value;
                 // Xabs checks RelativeTo while Yabs below checks m_RelativeControl; both read the
                 // same field.
                 if (null != impl.RelativeTo)
-                    value2 -= impl.myClientRect.Left;
-                X = value2;
+                    newValue -= impl.myClientRect.Left;
+                X = newValue;
             }
             get
             {
@@ -216,11 +216,11 @@ namespace Sdgt
             }
             get
             {
-                double retval1;
+                double rotatedHotspotX;
                 // The getter rotates the hotspot while the setter subtracts it unrotated, so at
                 // non-zero angles setting and then reading X may not give the same value back.
-                retval1 = impl.myHotspot.X * impl.m_dRotationMatrix[0] + impl.myHotspot.Y * impl.m_dRotationMatrix[2];
-                int retval = impl.X + (int)retval1 + impl.myTranslation.X;
+                rotatedHotspotX = impl.myHotspot.X * impl.m_dRotationMatrix[0] + impl.myHotspot.Y * impl.m_dRotationMatrix[2];
+                int retval = impl.X + (int)rotatedHotspotX + impl.myTranslation.X;
                 if (null != impl.RelativeTo)
                     retval -= impl.myClientRect.Left;
                 if (impl.DegreeRotation == 0)
@@ -247,9 +247,9 @@ namespace Sdgt
             }
             get
             {
-                double retval1;
-                retval1 = impl.myHotspot.X * impl.m_dRotationMatrix[1] + impl.myHotspot.Y * impl.m_dRotationMatrix[3];
-                int retval = impl.Y + (int)retval1 + impl.myTranslation.Y;
+                double rotatedHotspotY;
+                rotatedHotspotY = impl.myHotspot.X * impl.m_dRotationMatrix[1] + impl.myHotspot.Y * impl.m_dRotationMatrix[3];
+                int retval = impl.Y + (int)rotatedHotspotY + impl.myTranslation.Y;
                 if (null != impl.m_RelativeControl)
                     retval -= impl.myClientRect.Top;
 
@@ -298,8 +298,8 @@ namespace Sdgt
                     // Caches the control's client origin in screen coordinates. The cache is
                     // refreshed on Resize only, so moving the control without resizing it leaves a
                     // stale origin.
-                    Point point1 = value.PointToScreen(new Point(0, 0));
-                    impl.myClientRect = new Rectangle(point1, value.Size);
+                    Point clientOrigin = value.PointToScreen(new Point(0, 0));
+                    impl.myClientRect = new Rectangle(clientOrigin, value.Size);
                 }
 
             }
@@ -311,8 +311,8 @@ namespace Sdgt
         private void RelativeFormResized(object sender, EventArgs e)
         {
             // Recomputes the cached screen rectangle whenever the control is resized.
-            Point point1 = impl.RelativeTo.PointToScreen(new Point(0, 0));
-            impl.myClientRect = new Rectangle(point1, impl.RelativeTo.Size);
+            Point clientOrigin = impl.RelativeTo.PointToScreen(new Point(0, 0));
+            impl.myClientRect = new Rectangle(clientOrigin, impl.RelativeTo.Size);
         }
         /// <summary>
         /// Gets or sets the cursor caption.  The Default text location is the bottom left of the screen
