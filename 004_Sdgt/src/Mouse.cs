@@ -505,7 +505,7 @@ namespace Sdgt
         #region Java-like MouseEvents
 
 
-        private SdgMouseEventHandler MouseEventMessage;
+        private SdgMouseEventHandler MouseMoveMessage;
 
         /// <summary>
         /// Event fired when any mouse event occurs
@@ -518,12 +518,12 @@ namespace Sdgt
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                MouseEventMessage += value;
+                MouseMoveMessage += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                MouseEventMessage -= value;
+                MouseMoveMessage -= value;
             }
         }
 
@@ -597,8 +597,8 @@ namespace Sdgt
         internal void OnMouseMove(SdgMouseEventArgs e)
         {
 
-            if (MouseEventMessage != null)
-                MouseEventMessage(this, e);
+            if (MouseMoveMessage != null)
+                MouseMoveMessage(this, e);
         }
         internal void OnMouseDown(SdgMouseEventArgs e)
         {
