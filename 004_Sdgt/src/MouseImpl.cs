@@ -171,9 +171,9 @@ namespace Sdgt
             /// Moves this pointer by a delta, then puts the real system cursor at an absolute
             /// position, for example to keep it parked while relative motion is read.
             /// </summary>
-            public void ChangeXY(int newX, int newY, int MouseX, int MouseY)
+            public void ChangeXY(int deltaX, int deltaY, int MouseX, int MouseY)
             {
-                ChangeXY(newX, newY);
+                ChangeXY(deltaX, deltaY);
                 Win32.SetCursorPos(MouseX, MouseY);
             }
             /// <summary>
@@ -181,35 +181,35 @@ namespace Sdgt
             /// on a tabletop display "forward" follows the pointer's rotation. Example: at 90
             /// degrees the matrix is about {0, 1, -1, 0}, so the delta (10, 0) becomes (0, 10).
             /// </summary>
-            public void ChangeXY(int newX, int newY)
+            public void ChangeXY(int deltaX, int deltaY)
             {
-                double retX, retY;
+                double moveX, moveY;
                 if (m_RotateDelta)
                 {
-                    retX = newX * m_dRotationMatrix[0] + newY * m_dRotationMatrix[2];
-                    retY = newX * m_dRotationMatrix[1] + newY * m_dRotationMatrix[3];
+                    moveX = deltaX * m_dRotationMatrix[0] + deltaY * m_dRotationMatrix[2];
+                    moveY = deltaX * m_dRotationMatrix[1] + deltaY * m_dRotationMatrix[3];
                 }
                 else
                 {
-                    retX = newX;
-                    retY = newY;
+                    moveX = deltaX;
+                    moveY = deltaY;
                 }
 
                 // The bounds test uses the shifted position, the window corner plus the rotation
                 // shift, while the shift itself is not stored in m_Location.
-                if (CheckBounds(m_Location.X + (int)retX + m_ShiftCursorAmount.X, m_Location.Y + (int)retY + m_ShiftCursorAmount.Y))
-                    m_Location = new Point(m_Location.X + (int)retX, m_Location.Y + (int)retY);
+                if (CheckBounds(m_Location.X + (int)moveX + m_ShiftCursorAmount.X, m_Location.Y + (int)moveY + m_ShiftCursorAmount.Y))
+                    m_Location = new Point(m_Location.X + (int)moveX, m_Location.Y + (int)moveY);
                 else
                 {
-                    if (CheckBounds(m_Location.X + (int)retX + m_ShiftCursorAmount.X, 50))
-                        m_Location.X = m_Location.X + (int)retX;
-                    if (CheckBounds(50, m_Location.Y + (int)retY + m_ShiftCursorAmount.Y))
-                        m_Location.Y = m_Location.Y + (int)retY;
+                    if (CheckBounds(m_Location.X + (int)moveX + m_ShiftCursorAmount.X, 50))
+                        m_Location.X = m_Location.X + (int)moveX;
+                    if (CheckBounds(50, m_Location.Y + (int)moveY + m_ShiftCursorAmount.Y))
+                        m_Location.Y = m_Location.Y + (int)moveY;
                 }
 
                 // A zero delta leaves the window alone, which avoids a needless reposition on
                 // button-only events.
-                if (newX != 0 || newY != 0)
+                if (deltaX != 0 || deltaY != 0)
                 {
                     if (m_fVisible)
                     {
