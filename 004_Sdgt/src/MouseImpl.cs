@@ -58,9 +58,9 @@ namespace Sdgt
             /// </summary>
             internal System.Threading.Timer m_BoundsTimer = null;
 
-            public MouseImpl(IntPtr value, int x, int y)
+            public MouseImpl(IntPtr hDevice, int x, int y)
             {
-                m_hDevice = value;
+                m_hDevice = hDevice;
                 m_Location = new Point(x, y);
 
                 InitializeMouse();
@@ -671,15 +671,15 @@ namespace Sdgt
                         m_RotateDelta = true;
 
                         double PIE = 3.1415926535;
-                        double degrees = value * PIE;
-                        degrees /= 180;
+                        double radians = value * PIE;
+                        radians /= 180;
 
                         // Example: value = -90 gives cos = 0 and sin = -1, so the matrix is {0, 1,
                         // -1, 0}.
-                        m_dRotationMatrix[0] = Math.Cos(degrees);
-                        m_dRotationMatrix[1] = -1 * Math.Sin(degrees);
-                        m_dRotationMatrix[2] = Math.Sin(degrees);
-                        m_dRotationMatrix[3] = Math.Cos(degrees);
+                        m_dRotationMatrix[0] = Math.Cos(radians);
+                        m_dRotationMatrix[1] = -1 * Math.Sin(radians);
+                        m_dRotationMatrix[2] = Math.Sin(radians);
+                        m_dRotationMatrix[3] = Math.Cos(radians);
 
                         ResizeWindow();
                         Refresh();
