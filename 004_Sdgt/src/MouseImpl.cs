@@ -329,7 +329,7 @@ namespace Sdgt
 
                 Point location = new Point(0, 0);
                 Point size = new Point(0, 0);
-                Point[] newsize = new Point[4];
+                Point[] rotatedCorners = new Point[4];
 
                 Rectangle[] areas = new Rectangle[2];
 
@@ -413,31 +413,31 @@ namespace Sdgt
                 double newLocation_Y2 = size.X * m_dRotationMatrix[1] + location.Y * m_dRotationMatrix[3];
                 double newSize_Y2 = location.X * m_dRotationMatrix[1] + size.Y * m_dRotationMatrix[3];
 
-                newsize[0] = new Point((int)newLocation_X, (int)newLocation_Y);
-                newsize[1] = new Point((int)newLocation_X2, (int)newLocation_Y2);
-                newsize[2] = new Point((int)newSize_X2, (int)newSize_Y2);
-                newsize[3] = new Point((int)newSize_X, (int)newSize_Y);
+                rotatedCorners[0] = new Point((int)newLocation_X, (int)newLocation_Y);
+                rotatedCorners[1] = new Point((int)newLocation_X2, (int)newLocation_Y2);
+                rotatedCorners[2] = new Point((int)newSize_X2, (int)newSize_Y2);
+                rotatedCorners[3] = new Point((int)newSize_X, (int)newSize_Y);
 
                 Point bottomRightRotate = new Point(0, 0);
                 Point topLeftRotate = new Point(0, 0);
                 // Axis-aligned bounds of the rotated corners.
-                for (int i = 0; i < newsize.Length; i++)
+                for (int i = 0; i < rotatedCorners.Length; i++)
                 {
                     if (i == 0)
                     {
-                        topLeftRotate = newsize[0];
-                        bottomRightRotate = newsize[0];
+                        topLeftRotate = rotatedCorners[0];
+                        bottomRightRotate = rotatedCorners[0];
                     }
                     else
                     {
-                        if (topLeftRotate.X > newsize[i].X)
-                            topLeftRotate.X = newsize[i].X;
-                        if (topLeftRotate.Y > newsize[i].Y)
-                            topLeftRotate.Y = newsize[i].Y;
-                        if (bottomRightRotate.X < newsize[i].X)
-                            bottomRightRotate.X = newsize[i].X;
-                        if (bottomRightRotate.Y < newsize[i].Y)
-                            bottomRightRotate.Y = newsize[i].Y;
+                        if (topLeftRotate.X > rotatedCorners[i].X)
+                            topLeftRotate.X = rotatedCorners[i].X;
+                        if (topLeftRotate.Y > rotatedCorners[i].Y)
+                            topLeftRotate.Y = rotatedCorners[i].Y;
+                        if (bottomRightRotate.X < rotatedCorners[i].X)
+                            bottomRightRotate.X = rotatedCorners[i].X;
+                        if (bottomRightRotate.Y < rotatedCorners[i].Y)
+                            bottomRightRotate.Y = rotatedCorners[i].Y;
                     }
                 }
                 // Negative rotated coordinates would be clipped by the window, so the drawing is
