@@ -341,7 +341,7 @@ namespace mivaVel.Testing
                         using (StreamWriter stream = File.CreateText(m_CurrentFile))
                         {
                             // write header column
-                            stream.WriteLine("ID,TimeStampTicks,State,Position-X,Position-Y,Velocity-X,Velocity-Y,Size-Width,Size-Height,Angle,Intensity,AxisAlignedSize-Width,AxisAlignedSize-Height");
+                            stream.WriteLine(TouchContactFrame.CSV_FORMAT);
 
                             // write out contacts
                             foreach (TouchContactFrame frame in m_Frames)
