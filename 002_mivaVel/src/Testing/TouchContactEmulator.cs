@@ -116,7 +116,7 @@ namespace mivaVel.Testing
             m_Frames = new Queue<TouchContactFrame>();
             // Starting in Idle rather than Off means devices attached afterwards subscribe at
             // once, and Enable does nothing until Disable has been called.
-            m_CurrentState = TouchContactEmulator.TouchEmulatorState.Idle;
+            m_CurrentState = TouchEmulatorState.Idle;
             m_TouchDevices = new List<TouchDeviceBase>();
         }
 
@@ -420,7 +420,7 @@ namespace mivaVel.Testing
                 m_PlaybackTimer.Tick += new EventHandler(OnPlaybackTick);
                 // The first tick waits for the first frame's recorded offset; for example, 120 ms
                 // when the first contact came 120 ms after StartRecord.
-                m_PlaybackTimer.Interval = System.TimeSpan.FromMilliseconds(m_BaseTime);
+                m_PlaybackTimer.Interval = TimeSpan.FromMilliseconds(m_BaseTime);
 
                 m_PlaybackTimer.Start();
             }
