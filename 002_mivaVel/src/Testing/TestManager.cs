@@ -134,7 +134,7 @@ namespace mivaVel.Testing
             }
 
             //just to make sure directory exists before launching
-            if (!System.IO.Directory.Exists(m_TestingPath))
+            if (!Directory.Exists(m_TestingPath))
                 return;
 
             // When the testing directory is missing, both modes stay None, so Close, the exit key
