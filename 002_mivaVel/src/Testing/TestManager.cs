@@ -266,10 +266,8 @@ namespace mivaVel.Testing
             if (actual == null)
             {
                 // this indicates end of playback, dump remaining queue
-                foreach (Milestone item in m_Milestones)
+                foreach (Milestone expected in m_Milestones)
                 {
-                    Milestone expected = item;
-
                     System.Console.WriteLine("FAILURE: (missing actual)");
                     System.Console.WriteLine(expected.Serialize().ToString());
                     m_NumberFailed++;
@@ -282,10 +280,8 @@ namespace mivaVel.Testing
                 // and leaves the queue unchanged.
                 bool found = false;
 
-                foreach (Milestone item in m_Milestones)
+                foreach (Milestone expected in m_Milestones)
                 {
-                    Milestone expected = item;
-
                     if (expected.Equals(actual))
                     {
                         found = true; 
