@@ -90,16 +90,16 @@ namespace mivaVel.TextToSpeech
         /// </summary>
         private bool CheckCorrectLocaleAvailable()
         { 
-            SpeechSynthesizer ss = new SpeechSynthesizer();
+            SpeechSynthesizer synthesizer = new SpeechSynthesizer();
 
             try
             {
-                string locstr = TableManager.TableLocale;
+                string locale = TableManager.TableLocale;
                 
-                m_voiceList = ss.GetInstalledVoices(new CultureInfo(locstr, false));
+                m_voiceList = synthesizer.GetInstalledVoices(new CultureInfo(locale, false));
                 if (m_voiceList.Count > 0)
                 {
-                    m_currentLocale = new CultureInfo(locstr, false);
+                    m_currentLocale = new CultureInfo(locale, false);
                     return true;
                 }
             }
@@ -109,7 +109,7 @@ namespace mivaVel.TextToSpeech
             }
             finally
             {
-                ss.Dispose();
+                synthesizer.Dispose();
             }
             return false;
         }
