@@ -75,8 +75,8 @@ namespace mivaVel.TextToSpeech
                 }
 
                 m_callerList = new Dictionary<int, object>();
-                m_AudioCallersList = new System.Collections.Generic.List<object>();
-                m_AudioElementsList = new System.Collections.Generic.List<AudioElement>();
+                m_AudioCallersList = new List<object>();
+                m_AudioElementsList = new List<AudioElement>();
             }
         }
 
