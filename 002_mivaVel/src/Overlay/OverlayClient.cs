@@ -562,21 +562,20 @@ namespace mivaVel.Overlay
                 // Timed-out tokens are collected first and removed after the loop, because
                 // removing entries while enumerating a dictionary throws.
                 List<int> timedOut = new List<int>();
-                foreach (var cb in callbacks)
+                foreach (var entry in callbacks)
                 {
-                    var value = cb;
                     // Entries without an Action never time out. They leave only on acknowledgement
                     // or disconnect.
-                    if (value.Value.Action != null)
+                    if (entry.Value.Action != null)
                     {
-                        TimeSpan t = DateTime.Now - value.Value.SentTime;
+                        TimeSpan t = DateTime.Now - entry.Value.SentTime;
                         // Example: a packet sent at 0 ms is due at 18000 ms. It runs only when the
                         // loop next reaches here, so the wait for data below holds it back by up to
                         // READ_TIMEOUT.
                         if (t.TotalMilliseconds > MAX_TIMEOUT)
                         {
-                            value.Value.Dispatcher.Invoke(value.Value.Action);
-                            timedOut.Add(value.Key);
+                            entry.Value.Dispatcher.Invoke(entry.Value.Action);
+                            timedOut.Add(entry.Key);
                         }
                     }
                 }
@@ -662,11 +661,10 @@ namespace mivaVel.Overlay
                         // cleared, so no caller waits for an acknowledgement that cannot arrive.
                         if (!overlayClient.Connected)
                         {
-                            foreach (var cb in callbacks)
+                            foreach (var entry in callbacks)
                             {
-                                var value = cb;
-                                if (value.Value.Action != null)
-                                    value.Value.Dispatcher.Invoke(value.Value.Action);
+                                if (entry.Value.Action != null)
+                                    entry.Value.Dispatcher.Invoke(entry.Value.Action);
                             }
                             callbacks.Clear();
                         }
