@@ -568,11 +568,11 @@ namespace mivaVel.Overlay
                     // or disconnect.
                     if (entry.Value.Action != null)
                     {
-                        TimeSpan t = DateTime.Now - entry.Value.SentTime;
+                        TimeSpan elapsed = DateTime.Now - entry.Value.SentTime;
                         // Example: a packet sent at 0 ms is due at 18000 ms. It runs only when the
                         // loop next reaches here, so the wait for data below holds it back by up to
                         // READ_TIMEOUT.
-                        if (t.TotalMilliseconds > MAX_TIMEOUT)
+                        if (elapsed.TotalMilliseconds > MAX_TIMEOUT)
                         {
                             entry.Value.Dispatcher.Invoke(entry.Value.Action);
                             timedOut.Add(entry.Key);
@@ -632,21 +632,21 @@ namespace mivaVel.Overlay
                                     {
                                         // A non-numeric token makes int.Parse throw, which also
                                         // ends in the catch below.
-                                        int t = int.Parse(token.Value);
+                                        int ackToken = int.Parse(token.Value);
                                         // Tokens with no pending entry, such as ones that already
                                         // timed out, are ignored.
-                                        if (callbacks.ContainsKey(t))
+                                        if (callbacks.ContainsKey(ackToken))
                                         {
                                             // invoke the callback
-                                            if (callbacks[t].Action != null)
+                                            if (callbacks[ackToken].Action != null)
                                             {
                                                 // Invoke blocks this thread until the callback has
                                                 // run on the sender's dispatcher.
-                                                callbacks[t].Dispatcher.Invoke(callbacks[t].Action);
+                                                callbacks[ackToken].Dispatcher.Invoke(callbacks[ackToken].Action);
                                             }
 
                                             // remove it from the list
-                                            callbacks.TryRemove(t, out _);
+                                            callbacks.TryRemove(ackToken, out _);
                                         }
                                     }
                                 }
