@@ -190,8 +190,8 @@ namespace mivaVel.Behaviors
 
                 if (this.m_dPreviousPositionX != null && this.m_dPreviousPositionY != null && this.m_dPreviousKeyPositionX != null && this.m_dPreviousKeyPositionY != null && this.m_capturedTouchContacts.Count >= 2)
                 {
-                    double v1x = (double)this.m_dPreviousPositionX.Value - (double)this.m_dPreviousKeyPositionX.Value;
-                    double v1y = (double)this.m_dPreviousPositionY.Value - (double)this.m_dPreviousKeyPositionY.Value;
+                    double v1x = this.m_dPreviousPositionX.Value - this.m_dPreviousKeyPositionX.Value;
+                    double v1y = this.m_dPreviousPositionY.Value - this.m_dPreviousKeyPositionY.Value;
                     double v2x = centroid_Parent.X - keyPoint.X;
                     double v2y = centroid_Parent.Y - keyPoint.Y;
                     // If either vector has zero length, division yields NaN, the angle test fails
@@ -234,7 +234,7 @@ namespace mivaVel.Behaviors
                 if (this.m_bIsScaleEnabled && this.m_dPreviousDistance != null)
                 {
                     // Ratio of mean distances. 50 then 60 gives 1.2.
-                    double scale = distance / (double)this.m_dPreviousDistance.Value;
+                    double scale = distance / this.m_dPreviousDistance.Value;
 
                     // Shrinking past MinScale or growing past MaxScale sets both axes to that
                     // limit. A change back toward the range is always applied because of the scale
@@ -271,8 +271,8 @@ namespace mivaVel.Behaviors
                 // Pans by how far the centroid moved in parent coordinates since the last move.
                 if (this.m_bIsTranslateEnabled && this.m_dPreviousPositionX != null && this.m_dPreviousPositionY != null)
                 {
-                    this.m_translateTransform.X += centroid_Parent.X - (double)this.m_dPreviousPositionX.Value;
-                    this.m_translateTransform.Y += centroid_Parent.Y - (double)this.m_dPreviousPositionY.Value;
+                    this.m_translateTransform.X += centroid_Parent.X - this.m_dPreviousPositionX.Value;
+                    this.m_translateTransform.Y += centroid_Parent.Y - this.m_dPreviousPositionY.Value;
 
                     base.AssociatedObject.NotifyTranslateTransformUpdated();
                 }
