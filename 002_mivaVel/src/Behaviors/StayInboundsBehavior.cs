@@ -98,35 +98,35 @@ namespace mivaVel.Behaviors
 			}
 
 			// we use the center element
-			Point elementBottomRightCenter = new Point(m_element.ActualWidth / 2, m_element.ActualHeight / 2);
+			Point elementCenter = new Point(m_element.ActualWidth / 2, m_element.ActualHeight / 2);
 			// The center is taken in parent coordinates, so the rotate, scale and translate
 			// transforms already count.
-			elementBottomRightCenter = m_element.TranslatePoint(elementBottomRightCenter, parent);
+			elementCenter = m_element.TranslatePoint(elementCenter, parent);
 
 			double dTransformedX = AssociatedObject.TranslateTransform.X;
 			double dTransformedY = AssociatedObject.TranslateTransform.Y;
 
 			// calculate X
-			if (elementBottomRightCenter.X < 0)
+			if (elementCenter.X < 0)
 			{
 				// Example: a center at X = -30 moves by 30 + 20 = 50 and lands at X = 20.
-				dTransformedX += -elementBottomRightCenter.X + BoundaryOffset;
+				dTransformedX += -elementCenter.X + BoundaryOffset;
 			}
-			else if (elementBottomRightCenter.X > parent.ActualWidth)
+			else if (elementCenter.X > parent.ActualWidth)
 			{
 				// Example: with a parent width of 800 and a center at 850, the shift is 800 - 850
 				// - 20 = -70, so the center lands at 780.
-				dTransformedX += parent.ActualWidth - elementBottomRightCenter.X - BoundaryOffset;
+				dTransformedX += parent.ActualWidth - elementCenter.X - BoundaryOffset;
 			}
 
 			// calculate Y
-			if (elementBottomRightCenter.Y < 0)
+			if (elementCenter.Y < 0)
 			{
-				dTransformedY += -elementBottomRightCenter.Y + BoundaryOffset;
+				dTransformedY += -elementCenter.Y + BoundaryOffset;
 			}
-			else if (elementBottomRightCenter.Y > parent.ActualHeight)
+			else if (elementCenter.Y > parent.ActualHeight)
 			{
-				dTransformedY += parent.ActualHeight - elementBottomRightCenter.Y - BoundaryOffset;
+				dTransformedY += parent.ActualHeight - elementCenter.Y - BoundaryOffset;
 			}
 
 			// animate only if we move
