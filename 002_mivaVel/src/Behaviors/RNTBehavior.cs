@@ -160,19 +160,19 @@ namespace mivaVel.Behaviors
 			{
 				// calculation here
 
-				// some precalculation, calculate the bottom center
-				Point bottomCenter = new Point();
-				bottomCenter.X = m_element.ActualWidth / 2;
-				bottomCenter.Y = m_element.ActualHeight / 2;
+				// some precalculation, calculate the center
+				Point center = new Point();
+				center.X = m_element.ActualWidth / 2;
+				center.Y = m_element.ActualHeight / 2;
 				// The rotation pivot is the element's center, in the same parent coordinates as
 				// the touch point.
-				bottomCenter = m_element.TranslatePoint(bottomCenter, parent);
+				center = m_element.TranslatePoint(center, parent);
 
 				// calculate the vector
-				double dOriginalVectorX = ((double)m_dPreviousPositionX - bottomCenter.X);
-				double dOriginalVectorY = ((double)m_dPreviousPositionY - bottomCenter.Y);
-				double dNewVectorX = point.X - bottomCenter.X;
-				double dNewVectorY = point.Y - bottomCenter.Y;
+				double dOriginalVectorX = ((double)m_dPreviousPositionX - center.X);
+				double dOriginalVectorY = ((double)m_dPreviousPositionY - center.Y);
+				double dNewVectorX = point.X - center.X;
+				double dNewVectorY = point.Y - center.Y;
 
 				double dOriginalDistance = Math.Sqrt(dOriginalVectorX * dOriginalVectorX + dOriginalVectorY * dOriginalVectorY);
 				double dNewDistance = Math.Sqrt(dNewVectorX * dNewVectorX + dNewVectorY * dNewVectorY);
