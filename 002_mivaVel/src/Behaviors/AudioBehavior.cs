@@ -73,8 +73,8 @@ namespace mivaVel.Behaviors
         {
             // TickCount wraps around, but int subtraction still gives the right interval across
             // the wrap.
-            int current = System.Environment.TickCount - m_StartTime;
-            if (current < TAP_TIME)
+            int elapsed = System.Environment.TickCount - m_StartTime;
+            if (elapsed < TAP_TIME)
             {
                 Point pos = e.TouchContact.Position;
                 if (Math.Sqrt(Math.Pow(m_Position.X - pos.X, 2.0) + Math.Pow(m_Position.Y - pos.Y, 2.0)) < TAP_RADIUS)
