@@ -239,20 +239,20 @@ namespace mivaVel.Legacy.Model
                             {
                                 if (timedContact.Key < minTick) minTick = timedContact.Key;
                                 if (timedContact.Key > maxTick) maxTick = timedContact.Key;
-                                var contact = timedContact.Value.Count;
+                                var contactCount = timedContact.Value.Count;
                                 // Collect all the contacts pertaining to a specific tick (frame)
-                                if (contactCollection.Keys.Contains(contact))
+                                if (contactCollection.Keys.Contains(contactCount))
                                 {
-                                    contactCollection[contact]++;
+                                    contactCollection[contactCount]++;
                                 }
                                 else
                                 {
-                                    contactCollection.Add(contact, 1);
+                                    contactCollection.Add(contactCount, 1);
                                 }
                                 // Set the total frames
                                 stats[m_SelectIndex].TotalFrames++;
 
-                                totalContacts += contact; // Tally the total contacts
+                                totalContacts += contactCount; // Tally the total contacts
                                 // Loop through all contact records in particular frame
                                 foreach (var record in timedContact.Value)
                                 {
@@ -292,7 +292,7 @@ namespace mivaVel.Legacy.Model
                             var maxKey = -1;
                             var maxValue = -1;
                             // Mean contacts per frame, e.g. 30 contacts over 10 frames gives 3.0.
-                            var aboveFrecMortage = (Double)totalContacts / (Double)m_TimedContactRecords.Count;
+                            var averageContacts = (Double)totalContacts / (Double)m_TimedContactRecords.Count;
 
                             var aboveEight = 0;
                             var belowEight = 0;
@@ -390,7 +390,7 @@ namespace mivaVel.Legacy.Model
                             stats[m_SelectIndex].AverageIntensity = totalIntensity;
                             stats[m_SelectIndex].AverageTouchTimeMs = totalTime;
                             stats[m_SelectIndex].AverageDistance = totalDistance;
-                            stats[m_SelectIndex].AverageContacts = aboveFrecMortage;
+                            stats[m_SelectIndex].AverageContacts = averageContacts;
                             stats[m_SelectIndex].MultiTouchMode = maxKey;
                             stats[m_SelectIndex].DurationMs = duration;
 
@@ -409,7 +409,7 @@ namespace mivaVel.Legacy.Model
                             stream.AppendLine();
                             stream.AppendLine(
                                 "Total Touches,Average Touch Time(ms),Average Distance(pixels),Average Intensity,Average Contact Total,Multitouch Mode,Activity Duration");
-                            stream.AppendLine(statCount + "," + totalTime + "," + totalDistance + "," + totalIntensity + "," + aboveFrecMortage.ToString(CultureInfo.InvariantCulture) + "," + maxKey + "," + duration);
+                            stream.AppendLine(statCount + "," + totalTime + "," + totalDistance + "," + totalIntensity + "," + averageContacts.ToString(CultureInfo.InvariantCulture) + "," + maxKey + "," + duration);
                             stream.AppendLine("");
                             stream.AppendLine("Number of Contacts,Frequency");
                             // Writes histogram rows in ascending contact count by taking out the
