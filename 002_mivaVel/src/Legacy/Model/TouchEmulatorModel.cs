@@ -365,12 +365,11 @@ namespace mivaVel.Legacy.Model
                                     // Average intensity calculation
                                     foreach (var intensityCount in stat.Value.IntensityCollection)
                                     {
-                                        var t = intensityCount;
-                                        intensity += t;
+                                        intensity += intensityCount;
                                     }
                                     // Integer division truncates, e.g. intensities 10 and 11 give
                                     // 10.
-                                    intensity /= (Int32)stat.Value.IntensityCollection.Count;
+                                    intensity /= stat.Value.IntensityCollection.Count;
                                 }
                                 totalIntensity += intensity;
                             }
@@ -400,7 +399,7 @@ namespace mivaVel.Legacy.Model
                             // Same rule as in SetupRecord: the executable path must begin with the
                             // current directory. "C:\App\Table.exe" under "C:\App" gives
                             // "Table.exe".
-                            var file = cmd[0].Substring(Environment.CurrentDirectory.Length + 1).ToString();
+                            var file = cmd[0].Substring(Environment.CurrentDirectory.Length + 1);
                             var stream = new StringBuilder();
 
                             // The start of csv file
