@@ -848,8 +848,8 @@ namespace mivaVel.Legacy
         public static void SuspendTouchProcessing(float seconds)
         {
             // The argument is seconds times 1000, truncated. Example: 1.5 seconds sends 1500.
-            uint microseconds = (uint)(seconds * 1000);
-            SendCommandToTouchService(TOUCHSERVICECOMMANDS.ID_SUSPEND_PROCESSING, microseconds);
+            uint milliseconds = (uint)(seconds * 1000);
+            SendCommandToTouchService(TOUCHSERVICECOMMANDS.ID_SUSPEND_PROCESSING, milliseconds);
         }
 
         /// <summary>
