@@ -415,8 +415,7 @@ namespace mivaVel.Legacy
                 {
                     using (TableWCFServiceReference.TableWCFServiceClient client = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
                     {
-                        int isc = client.GetShutdownCountdown();
-                        return isc;
+                        return client.GetShutdownCountdown();
                     }
                 }
                 catch (Exception)
