@@ -1279,7 +1279,7 @@ namespace mivaVel.Legacy
 
                 if (m_fLogData)
                     m_LogString += (tick - m_iStartTick) + "," + id + "," + X + "," + Y + "," + W + "," + H + "," + I + ",";
-                ProcessContact(contacts, contactIndex, id, tick, (int)X, (int)Y, (int)W, (int)H, PW, PH, (int)VX, (int)VY, (int)I, type, O);
+                ProcessContact(contacts, contactIndex, id, tick, X, Y, W, H, PW, PH, VX, VY, I, type, O);
                 ++contactIndex;
             }
 
@@ -1398,10 +1398,10 @@ namespace mivaVel.Legacy
                                     id,
 
                     /* Contact location, in screen coordinates */
-                                    new Point((int)X, (int)Y),
+                                    new Point(X, Y),
 
                     /* Contact dimension - x and y */
-                                    new Size((int)W, (int)H),
+                                    new Size(W, H),
 
                     /* Contact intensity   from 40 - 200 */
                                     intensity,
@@ -1413,11 +1413,11 @@ namespace mivaVel.Legacy
                                     angle,
 
                     /* Principle axis diemnsion - x and y */
-                                    new Size((int)PW, (int)PH),
+                                    new Size(PW, PH),
                                     tick,
 
                     /* Contact speed in x and y */
-                                    new Point((int)VX, (int)VY));
+                                    new Point(VX, VY));
 
             if (Enable)
             {
