@@ -410,8 +410,7 @@ namespace mivaVel.Legacy
                     if (TotalSdgActive == 0)
                     {
                         LastSdgActive = -1;
-                        String sMessage = "<contacts></contacts>";
-                        QueueIncomingMessage(sMessage);
+                        QueueIncomingMessage("<contacts></contacts>");
                     }
                     else
                     {
@@ -548,18 +547,15 @@ namespace mivaVel.Legacy
                 switch (m_ptrType)
                 {
                     case PointerType.PT_DEFAULT:
-                        Point pt = this.pt;
                         // The size is used as radii, so a 10x10 contact draws a 20x20 ellipse.
                         drawingContext.DrawEllipse(myBrush, myPen, pt, sz.Width, sz.Height);
                         break;
                     case PointerType.PT_GESTURE:
-                        pt = this.pt;
                         drawingContext.DrawEllipse(myBrush, myPen, pt, sz.Width, sz.Height);
                         break;
                     case PointerType.PT_NONE:
                         break;
                     case PointerType.PT_IGNORED:
-                        pt = this.pt;
                         drawingContext.DrawEllipse(myBrush, myPen, pt, sz.Width, sz.Height);
                         break;
                     case PointerType.PT_NOTARGET:
@@ -1704,8 +1700,7 @@ namespace mivaVel.Legacy
 
             // If the below statement returns a true, we are still on target with the item that is being controlled by
             // the multipoint client.
-            bool bIsInControl = itemHit.IsDescendantOf(el) || itemHit == el;
-            return bIsInControl;
+            return itemHit.IsDescendantOf(el) || itemHit == el;
         }
 
         private void HandleContactMove(int ID, Point pt, Size sz, int angle)
