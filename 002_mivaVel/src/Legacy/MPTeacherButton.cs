@@ -16,7 +16,7 @@ namespace mivaVel.Legacy
 			// button lands at (924, 668).
 			DestinationAngle = 0;
 			// Set the teacher button to be in the bottom right corner of the screen
-			AnimateToPosition(1024-Width, 768-Height);
+			AnimateToPosition(MultitouchHandler.kScreenWidth-Width, MultitouchHandler.kScreenHeight-Height);
 			IsSingleTouch = true;
 			
 			Loaded += new RoutedEventHandler(MPTeacherButton_Loaded);

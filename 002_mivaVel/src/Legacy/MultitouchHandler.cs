@@ -697,8 +697,8 @@ namespace mivaVel.Legacy
                 bi.EndInit();
                 m_BackgroundImage.Source = bi;
 
-                m_BackgroundImage.Width = 1024;
-                m_BackgroundImage.Height = 768;
+                m_BackgroundImage.Width = kScreenWidth;
+                m_BackgroundImage.Height = kScreenHeight;
                 m_BackgroundImage.Visibility = Visibility.Visible;
                 m_BackgroundImage.Stretch = Stretch.Fill;
                 Canvas.SetLeft(m_BackgroundImage, 0);
