@@ -48,10 +48,10 @@ namespace mivaVel.Legacy
         {
             // The release point is mapped through screen coordinates into the parent's space, so
             // the parent must be a UIElement or the cast throws.
-            Point dowp = ((UIElement)this._parent.Parent).PointFromScreen(this._parent.PointToScreen(p));
+            Point upPoint = ((UIElement)this._parent.Parent).PointFromScreen(this._parent.PointToScreen(p));
             if (this.m_timer.IsEnabled)
             {
-                if (Math.Sqrt(Math.Pow(this.m_touchDownPosition.X - dowp.X, 2) + Math.Pow(this.m_touchDownPosition.Y - dowp.Y, 2)) < TAP_RADIUS)
+                if (Math.Sqrt(Math.Pow(this.m_touchDownPosition.X - upPoint.X, 2) + Math.Pow(this.m_touchDownPosition.Y - upPoint.Y, 2)) < TAP_RADIUS)
                 {
                     this.NotifyDraggableNeedsAudio();
                 }
