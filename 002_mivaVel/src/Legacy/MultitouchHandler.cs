@@ -341,9 +341,9 @@ namespace mivaVel.Legacy
             Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\FTIR");
             // CreateSubKey creates HKCU\Software\FTIR if missing. The (int) cast needs a DWORD
             // value. When the value is absent, the default of 2 stays.
-            object valueL = registryKey.GetValue("Learners", null);
-            if (null != valueL)
-                m_iTotalLearners = (int)valueL;
+            object learnersValue = registryKey.GetValue("Learners", null);
+            if (null != learnersValue)
+                m_iTotalLearners = (int)learnersValue;
         }
         #endregion
 
