@@ -68,13 +68,13 @@ namespace mivaVel.Legacy
                     theInstance = new MPDocumentCameraWrapper();
                     // On failure this call returns null, but the instance stays stored, so later
                     // calls return it with mReady false and its methods report false, -1 or null.
-                    if (!theInstance.Initiliaze())
+                    if (!theInstance.Initialize())
                         return null;
                 }
                 return theInstance;
             }
         }
-        private bool Initiliaze()
+        private bool Initialize()
         {
             try
             {
