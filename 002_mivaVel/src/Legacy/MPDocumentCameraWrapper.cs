@@ -89,12 +89,10 @@ namespace mivaVel.Legacy
         }
         public bool FocusIn()
         {
-            bool ret = false;
             if (!mReady)
-                ret = false;
+                return false;
             else
-                ret = fnFocusIn();
-            return ret;
+                return fnFocusIn();
         }
         public bool FocusOut()
         {
