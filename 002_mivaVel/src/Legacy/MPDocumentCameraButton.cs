@@ -20,7 +20,7 @@ namespace mivaVel.Legacy
 		/// <summary>
 		/// The handler is invoked when the ButtonClick event is called
 		/// </summary>
-		private MPDocumentCameraButtonClickHandler db;
+		private MPDocumentCameraButtonClickHandler m_ButtonClick;
 		/// <summary>
 		/// The add and remove accessors swap the handler field with Interlocked.CompareExchange, so
 		/// subscribers on different threads cannot overwrite each other's change.
@@ -33,14 +33,14 @@ namespace mivaVel.Legacy
                 MPDocumentCameraButtonClickHandler original;
                 MPDocumentCameraButtonClickHandler combination;
                 // Delegate.Combine returns a new delegate and never alters the one read. If
-                // another thread changed db between the read and the exchange, the exchange fails
+                // another thread changed m_ButtonClick between the read and the exchange, the exchange fails
                 // and the loop retries with the fresh value.
                 do
                 {
-                    original = db;
+                    original = m_ButtonClick;
                     combination = (MPDocumentCameraButtonClickHandler)Delegate.Combine(original, value);
                 }
-                while (original != Interlocked.CompareExchange(ref db, combination, original));
+                while (original != Interlocked.CompareExchange(ref m_ButtonClick, combination, original));
 			}
 			remove
 			{
@@ -49,12 +49,12 @@ namespace mivaVel.Legacy
                 MPDocumentCameraButtonClickHandler combination;
                 do
                 {
-                    original = db;
+                    original = m_ButtonClick;
                     // Removing a handler that is not subscribed leaves the list unchanged.
-                    // Removing the last one sets db to null.
+                    // Removing the last one sets m_ButtonClick to null.
                     combination = (MPDocumentCameraButtonClickHandler)Delegate.Remove(original, value);
                 }
-                while (original != Interlocked.CompareExchange(ref db, combination, original));
+                while (original != Interlocked.CompareExchange(ref m_ButtonClick, combination, original));
 			}
 		}
 		#endregion
@@ -91,7 +91,7 @@ namespace mivaVel.Legacy
 		{
 			// Copy the field first so that a concurrent unsubscribe cannot null it between the
 			// check and the call.
-			MPDocumentCameraButtonClickHandler handler = db;
+			MPDocumentCameraButtonClickHandler handler = m_ButtonClick;
 			if (handler != null)
 				handler.Invoke(this);
 		}
