@@ -579,9 +579,7 @@ namespace mivaVel.Legacy
 
             if (s != null)
             {
-                MPScrollViewer scroll = new MPScrollViewer(s);
-
-                return scroll;
+                return new MPScrollViewer(s);
             }
 
             //Find Combobox parent
@@ -591,27 +589,21 @@ namespace mivaVel.Legacy
             // Only a ToggleButton in a combo box matches here, since the adapter needs the combo.
             if (t != null && GetParentOfType(t, typeof(ComboBox)) != null)
             {
-                MPComboBoxToggleButton p = new MPComboBoxToggleButton(t);
-
-                return p;
+                return new MPComboBoxToggleButton(t);
             }
 
             ContextMenu c = GetParentOfType(element, typeof(ContextMenu)) as ContextMenu;
 
             if (c != null)
             {
-                MPContextMenu m = new MPContextMenu(c);
-
-                return m;
+                return new MPContextMenu(c);
             }
 
             MenuItem m2 = GetParentOfType(element, typeof(MenuItem)) as MenuItem;
 
             if (m2 != null)
             {
-                MPMenuItem menu = new MPMenuItem(m2);
-
-                return menu;
+                return new MPMenuItem(m2);
             }
 
             return null;
