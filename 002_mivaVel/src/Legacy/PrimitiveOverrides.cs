@@ -599,11 +599,11 @@ namespace mivaVel.Legacy
                 return new MPContextMenu(c);
             }
 
-            MenuItem m2 = GetParentOfType(element, typeof(MenuItem)) as MenuItem;
+            MenuItem menuItem = GetParentOfType(element, typeof(MenuItem)) as MenuItem;
 
-            if (m2 != null)
+            if (menuItem != null)
             {
-                return new MPMenuItem(m2);
+                return new MPMenuItem(menuItem);
             }
 
             return null;
