@@ -323,7 +323,6 @@ namespace mivaVel.Legacy
                         {
                             m_button = (RepeatButton)element;
 
-                            int iInter = m_button.Interval;
                             bMouseInButton = true;
 
                             // One line step happens at once on press; the timer then repeats at
@@ -424,8 +423,6 @@ namespace mivaVel.Legacy
                     // Clamped to [Minimum, Maximum] before scrolling.
                     d = Math.Max(d, m_track.Minimum);
                     d = Math.Min(d, m_track.Maximum);
-
-                    double dOld = m_viewer.VerticalOffset;
 
                     if (m_track.Orientation == Orientation.Horizontal)
                         m_viewer.ScrollToHorizontalOffset(d);
