@@ -20,8 +20,7 @@ namespace mivaVel.Legacy.Commands
         {
             // e is never read, so any argument, including null, works. Playback stops on the
             // shared TouchEmulatorModel.Instance.
-            TouchEmulatorModel tm = TouchEmulatorModel.Instance;
-            tm.StopPlay();
+            TouchEmulatorModel.Instance.StopPlay();
         }
 
         #endregion
