@@ -11,8 +11,8 @@ namespace mivaVel.Legacy.Commands
         public void Execute(MappedEventBase e)
         {
             // The cast throws if the event is not a TouchEmulatorEvent.
-            TouchEmulatorEvent c = (TouchEmulatorEvent)e;
-            TouchEmulatorModel.Instance.UpdateRecord(c.RecordTime, c.ContactRecords);
+            TouchEmulatorEvent touchEmulatorEvent = (TouchEmulatorEvent)e;
+            TouchEmulatorModel.Instance.UpdateRecord(touchEmulatorEvent.RecordTime, touchEmulatorEvent.ContactRecords);
         }
     }
 }
