@@ -371,7 +371,7 @@ namespace mivaVel.Legacy
             this.Visibility = System.Windows.Visibility.Visible;
 
             // Animate Opacity
-            DoubleAnimation animation = DefaultAnimation(0.0, 1.0);
+            DoubleAnimation animation = DefaultAnimation(0.0, m_FinalOpacity);
             animation.Completed += new EventHandler(FadeIn_Completed);
             this.BeginAnimation(UIElement.OpacityProperty, animation);
         }
