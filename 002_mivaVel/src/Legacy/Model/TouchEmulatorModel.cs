@@ -363,9 +363,9 @@ namespace mivaVel.Legacy.Model
                                 if (stat.Value.IntensityCollection.Count > 0)
                                 {
                                     // Average intensity calculation
-                                    foreach (var intensityCount in stat.Value.IntensityCollection)
+                                    foreach (var sampleIntensity in stat.Value.IntensityCollection)
                                     {
-                                        intensity += intensityCount;
+                                        intensity += sampleIntensity;
                                     }
                                     // Integer division truncates, e.g. intensities 10 and 11 give
                                     // 10.
